@@ -418,6 +418,9 @@ namespace VeldeFen
                     // OnChangeStatusListe.
                     Button_Speichern_Click(sender, new RoutedEventArgs());
                     Send_PWD SendPWD = new Send_PWD();
+                    SendPWD.empfaenger = TextBox_Emailadresse.Text;
+                    SendPWD.absender = MSMConfig.GetValue("mail_params", "SMTPName");
+                    SendPWD.passwort = TextBox_Passwort.Text;
                     SendPWD.ShowDialog();
                 }
             }

@@ -463,6 +463,8 @@ namespace VeldeFen
             // This is set on every close path, including the title bar and the Close calls in the
             // buttons, so callers can tell the window is gone.
             VersandBoxClosed = true;
+            String attachment_pfad = MSMConfig.GetValue( "app_params", "attachment_path" );
+            ListeLeer = Directory.GetFiles( attachment_pfad ).Length == 0 && Directory.GetDirectories( attachment_pfad ).Length == 0;
         }
 
         /// <summary>

@@ -906,9 +906,9 @@ namespace VeldeFen
         private void RibbonButton_Versandbox_Click(object sender, RoutedEventArgs e)
         {
             //Inhalte laden.
-            Window_Versandbox_Aus_Mailform VSBox_form = new Window_Versandbox_Aus_Mailform();
+            Versandvorbereitung VSBox_form = new Versandvorbereitung();
             VSBox_form.ShowDialog();
-            bool versandbox_leer = VSBox_form.versandbox_leer;
+            bool versandbox_leer = VSBox_form.ListeLeer;
             // The compose window closes only when the Versandbox dialog reports itself empty.
             if (versandbox_leer)
             {

@@ -96,7 +96,7 @@ namespace VeldeFen
             else
             {
                 string[] feld_daten = licensed.Split(';');
-                if (feld_daten[9] != null)
+                if (feld_daten.Length > 9)
                 {
                     if (feld_daten[9] == "false")
                         lizenz = "false";
@@ -119,7 +119,7 @@ namespace VeldeFen
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://licensing.example"))
+                using (client.OpenRead(Class_lizenc_check.Lizenzserver))
                 {
                     return true;
                 }
