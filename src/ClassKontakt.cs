@@ -39,7 +39,7 @@ namespace VeldeFen
                  settings.IndentChars = "  ";
  
                  // Basis-XML-Datei erstellen
-                 XmlWriter writer = XmlWriter.Create(path + @"\contacts.xml");
+                 XmlWriter writer = XmlWriter.Create(path + @"\contacts.xml", settings);
                  writer.WriteStartDocument();
                  writer.WriteStartElement("Contacts");
                  writer.WriteComment("Kontakte für atCrypt. Bitte nicht editieren!");
@@ -117,7 +117,6 @@ namespace VeldeFen
         {
             // Dateipfad und -namen angeben 
             string file = Thread.GetDomain().BaseDirectory + @"settings\contacts.xml";
-            XDocument doc = XDocument.Load(file);
 
             // Logfile laden
             ClassLogFile Log = new ClassLogFile();
@@ -125,6 +124,7 @@ namespace VeldeFen
             // Kontakt ändern
             try
             {
+                XDocument doc = XDocument.Load(file);
                 XElement root = doc.Element("Contacts");
                 var xmllist = from el in root.Elements("Contact")
                           where (string)el.Attribute("Email") == oldemail
@@ -136,6 +136,7 @@ namespace VeldeFen
             
                         XElement parameter = item.Element("Parameter");
 
+                        item.SetAttributeValue("Email", email);
                         parameter.SetAttributeValue("Name", name);
                         parameter.SetAttributeValue("Passwort", passwort);
                         parameter.SetAttributeValue("SFX", sfx);
@@ -160,7 +161,6 @@ namespace VeldeFen
         {
             // Dateipfad und -namen angeben 
             string file = Thread.GetDomain().BaseDirectory + @"settings\contacts.xml";
-            XDocument doc = XDocument.Load(file);
 
             // Logfile laden
             ClassLogFile Log = new ClassLogFile();
@@ -168,6 +168,7 @@ namespace VeldeFen
             // Kontaktliste aus XML-Datei lesen
             try
             {
+                XDocument doc = XDocument.Load(file);
                 XElement root = doc.Element("Contacts");
                 var xmllist = from el in root.Elements("Contact")
                               where (string)el.Attribute("Email") != null
@@ -182,14 +183,10 @@ namespace VeldeFen
                           XElement Parameter = item.Element("Parameter");
 
                           XAttribute Name = Parameter.Attribute("Name");
-                          string item1 = Name.ToString();
-                          string item2 = item1.Remove(0, 5);
-                          string item3 = item2.Trim('"');
+                          string item3 = Maskieren(Name.Value);
                           Ergebnis += item3;
                           Ergebnis += "#";
-                          string item4 = email.ToString();
-                          string item5 = item4.Remove(0, 7);
-                          string item6 = item5.Trim('"');
+                          string item6 = Maskieren(email.Value);
                           Ergebnis += item6;
                           Ergebnis += ";";
 
@@ -211,7 +208,6 @@ namespace VeldeFen
         {
             // Dateipfad und -namen angeben 
             string file = Thread.GetDomain().BaseDirectory + @"settings\contacts.xml";
-            XDocument doc = XDocument.Load(file);
 
             // Logfile laden
             ClassLogFile Log = new ClassLogFile();
@@ -219,6 +215,7 @@ namespace VeldeFen
             // Kontakt löschen
             try
             {
+                XDocument doc = XDocument.Load(file);
                 XElement root = doc.Element("Contacts");
                 var xmllist = from el in root.Elements("Contact")
                               where (string)el.Attribute("Email") == email
@@ -246,14 +243,13 @@ namespace VeldeFen
             string file = Thread.GetDomain().BaseDirectory + @"settings\contacts.xml";
             string Ergebnis = "";
 
-            XDocument doc = XDocument.Load(file);
-
             // Logfile laden
             ClassLogFile Log = new ClassLogFile();
 
             // Kontaktliste aus XML-Datei lesen
             try
             {
+                XDocument doc = XDocument.Load(file);
                 XElement root = doc.Element("Contacts");
                 var xmllist = from el in root.Elements("Contact")
                               where (string)el.Attribute("Email") == oldemail
@@ -264,9 +260,9 @@ namespace VeldeFen
                      {
                         XElement parameter = item.Element("Parameter");
                         
-                        Ergebnis = parameter.Attribute("Name").Value;
+                        Ergebnis = Maskieren(parameter.Attribute("Name").Value);
                         Ergebnis += ";";
-                        Ergebnis += parameter.Attribute("Passwort").Value;
+                        Ergebnis += Maskieren(parameter.Attribute("Passwort").Value);
                         Ergebnis += ";";
                         Ergebnis += parameter.Attribute("SFX").Value;
                         Ergebnis += ";";
@@ -282,6 +278,16 @@ namespace VeldeFen
                 Log.EintragFehler("Kontakte auflisten -> Kontaktliste konnte nicht aus Datei " + file + " Ausgelesen werden. Grund: " + er.Message);
                 return "fehler";
             }
+        }
+
+        /// <summary>
+        /// ";" und "#" trennen die Felder der Rückgabe von GetContact und SelectContactList. Innerhalb
+        /// eines Wertes werden sie und "%" wie in einer URL maskiert; der Aufrufer liest das Feld mit
+        /// Uri.UnescapeDataString zurück.
+        /// </summary>
+        private static string Maskieren(string wert)
+        {
+            return wert.Replace("%", "%25").Replace(";", "%3B").Replace("#", "%23");
         }
      }
 }

@@ -173,10 +173,10 @@ namespace VeldeFen
 
                        // Settings für die XML-Datei setzen
                        XmlWriterSettings settings = new XmlWriterSettings();
-                        XmlWriter writer = XmlWriter.Create(file);
                        
                         settings.Indent = true;
                         settings.IndentChars = "  ";
+                        XmlWriter writer = XmlWriter.Create(file, settings);
 
                         // Basis-XML-Datei erstellen
                     

@@ -351,16 +351,17 @@ namespace VeldeFen
                 modify = true;
                 string daten = ClassKontakt.GetContact(ist_mail);
                 
-                if (daten != "")
+                // "fehler" means the contacts file could not be read; the form then stays empty.
+                if (daten != "" && daten != "fehler")
                 {
                     // GetContact returns one record split on ';' as name;password;sfx;zip;rename,
                     // with "true" marking a set flag. The address is not in the record and is
-                    // taken from ist_mail. A ';' inside the stored password would shift every
-                    // later field, which is why save rejects it.
+                    // taken from ist_mail. Name and password come masked, so a ';' inside them
+                    // does not shift the later fields.
                     string[] field = daten.Split(';');
-                    TextBox_AngezeigterName.Text = field[0].ToString();
+                    TextBox_AngezeigterName.Text = Uri.UnescapeDataString(field[0]);
                     TextBox_Emailadresse.Text = ist_mail;
-                    TextBox_Passwort.Text = field[1].ToString();
+                    TextBox_Passwort.Text = Uri.UnescapeDataString(field[1]);
                     string sfx = field[2].ToString();
                     // sfx, zip and rename here are locals shadowing the fields. The fields are set
                     // by the Checked handlers that fire when IsChecked changes from false to true.
@@ -396,10 +397,10 @@ namespace VeldeFen
 
         private void Button_Send_Now_Click(object sender, RoutedEventArgs e)
         {
-            // A result equal to the entered address is taken to mean the contact is already
-            // stored, so the password can be sent for it.
-            string rc_create_kontakt = ClassKontakt.CreateContact(TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
-            if (rc_create_kontakt == TextBox_Emailadresse.Text)
+            // A record for the entered address means the contact is already stored, so the
+            // password can be sent for it. Nothing is stored here.
+            string rc_get_kontakt = ClassKontakt.GetContact(TextBox_Emailadresse.Text);
+            if (rc_get_kontakt != "" && rc_get_kontakt != "fehler")
             {
                 Send_PWD SendPWD = new Send_PWD();
                 SendPWD.empfaenger = TextBox_Emailadresse.Text;
@@ -415,8 +416,11 @@ namespace VeldeFen
                 if (SaveNSendPWD == MessageBoxResult.Yes)
                 {
                     // This runs the full save path, including validation, its message boxes and
-                    // OnChangeStatusListe.
+                    // OnChangeStatusListe. The password is sent only if the contact is stored
+                    // afterwards with the entered password.
                     Button_Speichern_Click(sender, new RoutedEventArgs());
+                    string[] gespeichert = ClassKontakt.GetContact(TextBox_Emailadresse.Text).Split(';');
+                    if (gespeichert.Length < 5 || Uri.UnescapeDataString(gespeichert[1]) != TextBox_Passwort.Text || TextBox_Passwort.Text == "") return;
                     Send_PWD SendPWD = new Send_PWD();
                     SendPWD.empfaenger = TextBox_Emailadresse.Text;
                     SendPWD.absender = MSMConfig.GetValue("mail_params", "SMTPName");

@@ -49,7 +49,7 @@ namespace VeldeFen
         }
 
         /// <summary>
-        /// Kontaktliste aus contacts.xml lesen ("Name#email;" je Kontakt)
+        /// Kontaktliste aus contacts.xml lesen ("Name#email;" je Kontakt, die Werte maskiert)
         /// </summary>
         private void Kontakte_Laden()
         {
@@ -63,7 +63,7 @@ namespace VeldeFen
             foreach (string eintrag in liste.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] feld = eintrag.Split('#');
-                ListView_Kontakte.Items.Add(new Kontakt() { name = feld[0], email = feld[1] });
+                ListView_Kontakte.Items.Add(new Kontakt() { name = Uri.UnescapeDataString(feld[0]), email = Uri.UnescapeDataString(feld[1]) });
             }
         }
 
@@ -123,7 +123,7 @@ namespace VeldeFen
             Kontakt kontakt = Auswahl("Übernehmen");
             if (kontakt == null) return;
 
-            // GetContact liefert Name;Passwort;SFX;ZIP;Umbenennen
+            // GetContact liefert Name;Passwort;SFX;ZIP;Umbenennen, Name und Passwort maskiert
             string[] feld = ClassKontakt.GetContact(kontakt.email).Split(';');
             if (feld.Length < 5)
             {
@@ -131,7 +131,7 @@ namespace VeldeFen
                 return;
             }
             email = kontakt.email;
-            passwort = feld[1];
+            passwort = Uri.UnescapeDataString(feld[1]);
             SFX = feld[2] == "true";
             ZIP = feld[3] == "true";
             umbenennen = feld[4] == "true";

@@ -36,11 +36,14 @@ namespace VeldeFen
         {
             // String muss in Bytearray konvertiert werden,achtet immer darauf, das es auch von den Bytes her verarbeitbar ist -> Streamlesen geht nämlich nur mit Bytes!
             byte[] clearBytes = System.Text.Encoding.Unicode.GetBytes(clearText);
-            // 2 PW mit Salt erstellen -> in 32 Byte und 16 Byte nach AES
-            PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            // 2 PW mit zufälligem Salt je Verschlüsselung (PBKDF2) erstellen -> in 32 Byte und 16 Byte nach AES
+            byte[] salt = new byte[16];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(salt);
+            Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(Password, salt, 100000, HashAlgorithmName.SHA256);
             // verschlüsselung mit obiger Methode aufrufen
             byte[] encryptedData = EncryptString(clearBytes, pdb.GetBytes(32), pdb.GetBytes(16));
-            return Convert.ToBase64String(encryptedData);
+            // Das Salt steht vor den verschlüsselten Daten, DecryptString liest es dort
+            return Convert.ToBase64String(salt.Concat(encryptedData).ToArray());
         }
         
 
@@ -67,10 +70,10 @@ namespace VeldeFen
         public static string DecryptString(string cipherText, string Password)
         {
             byte[] cipherBytes = Convert.FromBase64String(cipherText);
-            // 2 PasswortDerivate werden 32 und 16 Bytes lang mit dem SaltKey + Password bestimmt
-            PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password,new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            // 2 PasswortDerivate werden 32 und 16 Bytes lang mit dem Salt (die ersten 16 Bytes) + Password bestimmt
+            Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(Password, cipherBytes.Take(16).ToArray(), 100000, HashAlgorithmName.SHA256);
             // Hier die Methode aus der obenstehenden DecryptString aufrufen
-            byte[] decryptedData = DecryptString(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
+            byte[] decryptedData = DecryptString(cipherBytes.Skip(16).ToArray(), pdb.GetBytes(32), pdb.GetBytes(16));
             return System.Text.Encoding.Unicode.GetString(decryptedData);
         }
     }

@@ -60,9 +60,61 @@ namespace VeldeFen.Tests
             Assert.Equal("ok", ClassKontakt.ModifyContact("anna@example.org", "Anna B", "anna@example.org", "neu", false, false, false, true));
             Assert.Equal("Anna B;neu;false;true;false", ClassKontakt.GetContact("anna@example.org"));
 
-            Assert.Equal("ok", ClassKontakt.DeleteContact("anna@example.org"));
-            Assert.Equal("Bert#bert@example.org;", ClassKontakt.SelectContactList());
+            // Eine geänderte Adresse wird übernommen
+            Assert.Equal("ok", ClassKontakt.ModifyContact("anna@example.org", "Anna B", "anna.b@example.org", "neu", false, false, false, true));
             Assert.Equal("", ClassKontakt.GetContact("anna@example.org"));
+            Assert.Equal("Anna B;neu;false;true;false", ClassKontakt.GetContact("anna.b@example.org"));
+
+            Assert.Equal("ok", ClassKontakt.DeleteContact("anna.b@example.org"));
+            Assert.Equal("Bert#bert@example.org;", ClassKontakt.SelectContactList());
+            Assert.Equal("", ClassKontakt.GetContact("anna.b@example.org"));
+        }
+
+        [Fact]
+        public void Kontakt_Mit_Trennzeichen_Im_Namen_Wird_Wie_In_Den_Fenstern_Gelesen()
+        {
+            File.Delete(Basis + @"settings\contacts.xml");
+            ClassKontakt.CreateFile();
+            string name = "Meier; Söhne & <Co> #1 100%";
+            Assert.Equal("ok", ClassKontakt.CreateContact(name, "meier@example.org", "Ab1;Ab1%3B", false, true, false, true));
+
+            // Wie Kontakte_Liste.Kontakte_Laden
+            string[] eintraege = ClassKontakt.SelectContactList().Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] feld = Assert.Single(eintraege).Split('#');
+            Assert.Equal(name, Uri.UnescapeDataString(feld[0]));
+            Assert.Equal("meier@example.org", Uri.UnescapeDataString(feld[1]));
+
+            // Wie Kontakt_Hinzufuegen.Kontakt_Loaded und Kontakte_Liste.Button_Uebernehmen_Click
+            feld = ClassKontakt.GetContact("meier@example.org").Split(';');
+            Assert.Equal(5, feld.Length);
+            Assert.Equal(name, Uri.UnescapeDataString(feld[0]));
+            Assert.Equal("Ab1;Ab1%3B", Uri.UnescapeDataString(feld[1]));
+            Assert.Equal(new[] { "true", "true", "false" }, feld.Skip(2));
+        }
+
+        [Fact]
+        public void Kontakte_Ohne_Lesbare_Datei_Liefern_Fehler()
+        {
+            string datei = Basis + @"settings\contacts.xml";
+            File.Delete(datei);
+            Assert.Equal("fehler", ClassKontakt.SelectContactList());
+            Assert.Equal("fehler", ClassKontakt.GetContact("anna@example.org"));
+            Assert.Equal("fehler", ClassKontakt.ModifyContact("anna@example.org", "Anna", "anna@example.org", "x", false, true, false, false));
+            Assert.Equal("fehler", ClassKontakt.DeleteContact("anna@example.org"));
+
+            File.WriteAllText(datei, "<Contacts><Contact");
+            Assert.Equal("fehler", ClassKontakt.SelectContactList());
+            Assert.Equal("fehler", ClassKontakt.GetContact("anna@example.org"));
+            File.Delete(datei);
+        }
+
+        [Fact]
+        public void Verschluesselung_Mit_Passwort()
+        {
+            string geheim = class_Crypt.EncryptString("Vertraulicher Text", "Abc1Abc1Abc!");
+            Assert.Equal("Vertraulicher Text", class_Crypt.DecryptString(geheim, "Abc1Abc1Abc!"));
+            // Gleicher Text mit gleichem Passwort ergibt nicht dasselbe Chiffrat
+            Assert.NotEqual(geheim, class_Crypt.EncryptString("Vertraulicher Text", "Abc1Abc1Abc!"));
         }
 
         [Fact]
