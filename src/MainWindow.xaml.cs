@@ -661,8 +661,12 @@ namespace VeldeFen
             {
                 System.Windows.Forms.FolderBrowserDialog fb = new System.Windows.Forms.FolderBrowserDialog();
                 System.Windows.Forms.DialogResult result1 = fb.ShowDialog();
-                textBox_Anhang.Text = fb.SelectedPath;
-                MSMConfig.SetValue("app_params", "attachment_dir", fb.SelectedPath);
+                if (result1 == System.Windows.Forms.DialogResult.OK)
+                {
+                    // textBox_Anhang_TextChanged checks the folder and empties the box if it is refused.
+                    textBox_Anhang.Text = fb.SelectedPath;
+                    if (textBox_Anhang.Text != "") MSMConfig.SetValue("app_params", "attachment_path", fb.SelectedPath);
+                }
             }
             catch { }
 
@@ -937,6 +941,13 @@ namespace VeldeFen
             }
             catch (Exception ex)
             {
+                if (!versandbox.Enabled)
+                {
+                    versandbox.Enabled = true;
+                    ni.DoubleClick += new EventHandler(send_Click);
+                    ni.BalloonTipClicked += new EventHandler(ni_BalloonTipClicked);
+                    konfiguration.Enabled = true;
+                }
                 Log.EintragFehler("Versandbox konnte nicht aufgerufen werden. Ursache: " + ex.Message);
                 System.Windows.MessageBox.Show("Interner Fehler in atCrypt aufgetreten!" + "\nBitte die atCrypt.log Datei auf Fehler überprüfen und ggf. die Anwendung neu installieren." + "\n\nDetails: " + ex.Message, "atCrypt - Interner Fehler", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
@@ -981,6 +992,7 @@ namespace VeldeFen
                     changedList = new List<string>();
                     FSW.Path = MSMConfig.GetValue("app_params", "attachment_path");
                     FSW.IncludeSubdirectories = true;
+                    FSW.Created -= new System.IO.FileSystemEventHandler(FSW_Created);
                     FSW.Created += new System.IO.FileSystemEventHandler(FSW_Created);
                     FSW.EnableRaisingEvents = true;
                 }
@@ -1133,6 +1145,8 @@ namespace VeldeFen
                     // Process open file dialog box results 
                     if (dlg.ShowDialog() == true)
                     {
+                        // Opening the archive first keeps the settings if it is no readable zip file.
+                        System.IO.Compression.ZipFile.OpenRead(dlg.FileName).Dispose();
                         ClassOrdnerLeeren.leere(work_dir + @"\settings");
                         System.IO.Compression.ZipFile.ExtractToDirectory(dlg.FileName, work_dir + @"\settings");
                         MessageBox.Show("Konfiguration erfolgreich importiert.\nDamit diese verwendet werden kann, muß atCrypt neu gestartet werden.\n\natCrypt wird jetzt beendet, bitte starten Sie das Programm neu.", "atCrypt Konfiguration eingelesen.", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -1142,6 +1156,7 @@ namespace VeldeFen
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show("Die Konfiguration konnte nicht importiert werden!\n\nBitte überprüfen Sie die atCrypt Logdatei auf Fehler.", "atCrypt Konfiguration nicht eingelesen.", MessageBoxButton.OK, MessageBoxImage.Hand);
                     Log.EintragFehler("Eintellungen-Import fehlgeschlagen. Ursache: " + ex.Message);
                 }
             }

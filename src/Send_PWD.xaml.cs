@@ -33,6 +33,10 @@ namespace VeldeFen
             Send_Dia.Betreff_PWD = "atCrypt Passwort von " + absender;
             Send_Dia.Mail_PWD = "<font size=\"1\">Guten Tag,<br><br>" + WebUtility.HtmlEncode(absender) + " sendet Ihnen verschlüsselte Anhänge per Email.<br>Um diese Anhänge zu entschlüsseln, benutzen Sie bitte das folgende Passwort:<br><b>" + WebUtility.HtmlEncode(passwort) + "</b></font>";
             Send_Dia.ShowDialog();
+            if (Send_Dia.OutputParam != "OK")
+            {
+                MessageBox.Show("Das Passwort konnte nicht versendet werden!\n\nBitte überprüfen Sie Ihre SMTP Einstellungen und das Application Log auf Fehlermeldungen.", "Passwort nicht versendet!", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
             Close();
         }
 

@@ -100,9 +100,9 @@ namespace VeldeFen
             // case-sensitive, so "True" leaves it off.
             if( warning == "true" ) {
                 try {
-                    // Convert.ToInt32 throws on non-numeric text. The catch then only logs, so the
-                    // label keeps its previous text and groesse_zu_hoch keeps its previous value.
-                    // A null value converts to 0, which makes every size trigger the warning.
+                    // Convert.ToInt32 throws on non-numeric text. The catch then logs and shows the
+                    // size without a warning. A null value converts to 0, which makes every size
+                    // trigger the warning.
                     int warningMB = Convert.ToInt32( MSMConfig.GetValue( "app_params", "warning_mb" ) ); // Warnschwelle in MB als Integer 
 
                     // Both sides are whole MB after truncation and the test is "at least". With
@@ -112,7 +112,7 @@ namespace VeldeFen
                         Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit; // Ausgabe der MB Anzahl im Label Anhanggroesse
                         Label_Anhanggroesse.Foreground = System.Windows.Media.Brushes.Red;
                         // button_senden_Click reads this flag to ask for a second confirmation. It
-                        // is set only here and in the same block in button_del_Click.
+                        // is set only in this try and catch and in the same ones in button_del_Click.
                         groesse_zu_hoch = true;                                                                 // Benachrichtigung dass ein Eintrag in der Versandbox grösser ist als die eingestellte Warnschwelle
                     } else {
                         Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit; // Ausgabe der MB Anzahl im Label Anhanggroesse
@@ -121,6 +121,9 @@ namespace VeldeFen
                     }
                 } catch {
                     Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!"); ;  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
+                    Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit;
+                    Label_Anhanggroesse.Foreground = System.Windows.Media.Brushes.Black;
+                    groesse_zu_hoch = false;
                 }
 
             } else {
@@ -132,8 +135,8 @@ namespace VeldeFen
 
             // Ordner im TreeView einfügen
             String[] folders = Directory.GetDirectories( attachment_pfad );
-            // Folders are added before files, so directories are listed first. Each node gets the
-            // placeholder so its contents are read only when it is expanded.
+            // Folders are added before files, so directories are listed first. Each folder node gets
+            // the placeholder so its contents are read only when it is expanded; files get none.
             for( var i = 0; i < folders.Length; i++ ) {
                 // create new tree node
                 var folder = folders[i];
@@ -159,7 +162,6 @@ namespace VeldeFen
                 item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
                 item.Tag = folder;                                                                      //pfad
                 item.FontWeight = FontWeights.Normal;
-                item.Items.Add( dummyNode );
                 item.Expanded += new RoutedEventHandler( folder_Expanded );
 
                 TreeView_Dateien.Items.Add( item );
@@ -199,7 +201,6 @@ namespace VeldeFen
                         subitem.Header = s.Substring( s.LastIndexOf( "\\" ) + 1 );
                         subitem.Tag = s;
                         subitem.FontWeight = FontWeights.Normal;
-                        subitem.Items.Add( dummyNode );
                         subitem.Expanded += new RoutedEventHandler( folder_Expanded );
                         item.Items.Add( subitem );
                     }
@@ -230,10 +231,10 @@ namespace VeldeFen
                     if( Directory.Exists( itemSelected.Tag.ToString() ) ) {
                         // ReadOnly is cleared on the whole tree first, because a recursive Delete
                         // is refused on read-only entries.
-                        UpdateFileAttributes( dInfo );
                         try {
+                            UpdateFileAttributes( dInfo );
                             dInfo.Delete( true );
-                        } catch( IOException ie ) {
+                        } catch( Exception ie ) {
                             Log.EintragFehler("Verzeichnis \"" + itemSelected.Tag.ToString() + "\" konnte nicht gelöscht werden! Ursache: " + ie.Message);
                         }
 
@@ -247,7 +248,7 @@ namespace VeldeFen
                             // refuse.
                             File.SetAttributes( itemSelected.Tag.ToString(), FileAttributes.Normal ); // Wertet die Attribute der Datei im aktuellen Pfad aus und legt sie fest.
                             fileInfo.Delete();
-                        } catch( IOException ie ) {
+                        } catch( Exception ie ) {
                             Log.EintragFehler("Datei \"" + itemSelected.Tag.ToString() + "\" konnte nicht gelöscht werden! Ursache: " + ie.Message);
                         }
 
@@ -295,6 +296,9 @@ namespace VeldeFen
                         }
                     } catch {
                         Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!"); ;  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
+                        Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit;
+                        Label_Anhanggroesse.Foreground = System.Windows.Media.Brushes.Black;
+                        groesse_zu_hoch = false;
                     }
 
                 } else {
@@ -327,7 +331,6 @@ namespace VeldeFen
                     item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
                     item.Tag = folder;                                                                      //pfad
                     item.FontWeight = FontWeights.Normal;
-                    item.Items.Add( dummyNode );
                     item.Expanded += new RoutedEventHandler( folder_Expanded );
 
                     TreeView_Dateien.Items.Add( item );
@@ -444,12 +447,12 @@ namespace VeldeFen
                     item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
                     item.Tag = folder;                                                                      //pfad
                     item.FontWeight = FontWeights.Normal;
-                    item.Items.Add( dummyNode );
                     item.Expanded += new RoutedEventHandler( folder_Expanded );
 
                     TreeView_Dateien.Items.Add( item );
                 }
-                button_senden.IsEnabled = false;
+                // Entries that could not be deleted are listed again and can still be sent.
+                button_senden.IsEnabled = TreeView_Dateien.Items.Count > 0;
             }
         }
 

@@ -141,12 +141,12 @@ namespace VeldeFen
                 {
                     // RTF einlesen.
                     TextRange range;
-                    FileStream fStream;
                     range = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd);
-                    fStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + @"settings\" + "signatur.rtf", FileMode.Open);
-                    // Load replaces the whole document with the RTF content.
-                    range.Load(fStream, DataFormats.Rtf);
-                    fStream.Close();
+                    using (FileStream fStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + @"settings\" + "signatur.rtf", FileMode.Open))
+                    {
+                        // Load replaces the whole document with the RTF content.
+                        range.Load(fStream, DataFormats.Rtf);
+                    }
                 }
                 catch
                 {
@@ -252,8 +252,7 @@ namespace VeldeFen
 
                 // Allowed characters exclude the double quote and the backslash. That lets the
                 // password go inside double quotes on the 7z command line unchanged. The pattern
-                // uses "*", so an empty password also matches and is caught later only in the SMTP
-                // branch of Send_Mail.
+                // uses "*", so an empty password also matches and is caught later in Send_Mail.
                 Regex r = new Regex("^[A-Za-z0-9!$%/()=?*+:<>]*$");
                 bool isMatch = r.IsMatch(TextBox_Passwort.Text);
                 if (!isMatch)
@@ -364,7 +363,8 @@ namespace VeldeFen
             kontakteListDialog.ShowDialog();
 
             string empfaenger = kontakteListDialog.email;
-            TextBox_CC.Text = kontakteListDialog.email;
+            // A cancelled dialog keeps the entered CC.
+            if (!kontakteListDialog.abbruch) TextBox_CC.Text = kontakteListDialog.email;
         }
 
         private void Button_AN_Click(object sender, RoutedEventArgs e)
@@ -374,11 +374,8 @@ namespace VeldeFen
             kontakteListDialog.ShowDialog();
 
             string empfaenger = kontakteListDialog.email;
-            TextBox_An.Text = kontakteListDialog.email;
-            // Recipient and password are taken from the dialog even when it was cancelled.
-            TextBox_Passwort.Text = kontakteListDialog.passwort;
             // On cancel the format falls back to a plain self-extracting EXE, with no ZIP and no
-            // rename.
+            // rename. The entered recipient and password are kept.
             if (kontakteListDialog.abbruch)
             {
                 CheckBox_Exe.IsChecked = true;
@@ -387,6 +384,8 @@ namespace VeldeFen
             }
             else
             {
+                TextBox_An.Text = kontakteListDialog.email;
+                TextBox_Passwort.Text = kontakteListDialog.passwort;
                 //Einstellung Checkboxen und Passwort laden.
                 if (kontakteListDialog.SFX == true) CheckBox_Exe.IsChecked = true; else CheckBox_Exe.IsChecked = false;
                 if (kontakteListDialog.ZIP == true) CheckBox_Zip.IsChecked = true; else CheckBox_Zip.IsChecked = false;
@@ -407,9 +406,7 @@ namespace VeldeFen
             kontakteListDialog.ShowDialog();
 
             string empfaenger = kontakteListDialog.email;
-            TextBox_An.Text = kontakteListDialog.email;
-            // Same overwrite and ordering rules as in Button_AN_Click.
-            TextBox_Passwort.Text = kontakteListDialog.passwort;
+            // Same cancel and ordering rules as in Button_AN_Click.
             if (kontakteListDialog.abbruch)
             {
                 CheckBox_Exe.IsChecked = true;
@@ -418,6 +415,8 @@ namespace VeldeFen
             }
             else
             {
+                TextBox_An.Text = kontakteListDialog.email;
+                TextBox_Passwort.Text = kontakteListDialog.passwort;
                 //Einstellung Checkboxen und Passwort laden.
                 if (kontakteListDialog.SFX == true) CheckBox_Exe.IsChecked = true; else CheckBox_Exe.IsChecked = false;
                 if (kontakteListDialog.ZIP == true) CheckBox_Zip.IsChecked = true; else CheckBox_Zip.IsChecked = false;
@@ -576,8 +575,8 @@ namespace VeldeFen
                 bool cb_Pwd = true;
                 if (TextBox_An.Text == "") { err_message = err_message + "- Emailadresse des Empfängers\n"; cb_AN = false; }
                 if (TextBox_Betreff.Text == "") { err_message = err_message + "- Betreff der Nachricht\n"; cb_Betreff = false; }
-                // Only the SMTP branch requires a password. The MAPI branch checks recipient and
-                // subject only.
+                // The password is required here and in the MAPI branch; with an empty password 7z
+                // would ask for one on its own console.
                 if (TextBox_Passwort.Text == "") { err_message = err_message + "- Passwort zur Verschlüsselung des Anhangs"; cb_Pwd = false; }
                 // The literal placeholder text counts as no password. It passes the character
                 // check in RibbonButton_Send_Click.
@@ -618,19 +617,22 @@ namespace VeldeFen
                             Anhang_verschlüsseln.StartInfo.Arguments = " -mx -mhe -p\"" + TextBox_Passwort.Text + "\" a -sfx7z.sfx temp\\" + MSMConfig.GetValue("mail_params", "Dateiname_Anhang") + ".exe \"" + AttachPath + "\\*\"";
                         }
                         Anhang_verschlüsseln.StartInfo.CreateNoWindow = true;
-                        // Only a failure to start 7z is caught. After the message, the method
-                        // carries on and still sends.
+                        // A failure to start 7z or an exit code other than 0 shows the message and
+                        // stops the send; the window stays open.
                         try
                         {
                             Anhang_verschlüsseln.Start();
                             // Blocks the UI thread until 7z has finished writing the archive,
                             // which must exist before the mail is built.
                             Anhang_verschlüsseln.WaitForExit();
+                            if (Anhang_verschlüsseln.ExitCode != 0) throw new Exception("7-Zip Rückgabewert " + Anhang_verschlüsseln.ExitCode);
                         }
                         catch (Exception ex)
                         {
                             System.Windows.MessageBox.Show("Emailanhang konnte nicht verschlüsselt werden!\nBitte installieren Sie atCrypt neu!", "Emailanhang konnte nicht verschlüsselt werden!", MessageBoxButton.OK, MessageBoxImage.Hand);
                             this.Log.EintragFehler("Emailanhang konnte nicht verschlüsselt werden! Ursache: " + ex.Message);
+                            Anhang_verschlüsseln.Close();
+                            return;
                         }
                         Anhang_verschlüsseln.Close();
                     }
@@ -649,11 +651,14 @@ namespace VeldeFen
                         {
                             Anhang_verschlüsseln.Start();
                             Anhang_verschlüsseln.WaitForExit();
+                            if (Anhang_verschlüsseln.ExitCode != 0) throw new Exception("7-Zip Rückgabewert " + Anhang_verschlüsseln.ExitCode);
                         }
                         catch (Exception ex)
                         {
                             System.Windows.MessageBox.Show("Emailanhang konnte nicht verschlüsselt werden!\nBitte installieren Sie atCrypt neu!", "Emailanhang konnte nicht verschlüsselt werden!", MessageBoxButton.OK, MessageBoxImage.Hand);
                             this.Log.EintragFehler("Emailanhang konnte nicht verschlüsselt werden! Ursache: " + ex.Message);
+                            Anhang_verschlüsseln.Close();
+                            return;
                         }
                         Anhang_verschlüsseln.Close();
                     }
@@ -690,8 +695,8 @@ namespace VeldeFen
                     //Umwandlung RTF nach HTML
                     string mailbody_html = markupConverter.ConvertRtfToHtml(mailbody_rtf);
 
-                    // Umbenennenhinweis:
-                    if (checkBox_Umbenennen.IsChecked == true)
+                    // Umbenennenhinweis: only when the .msm file was made, i.e. with "Als EXE".
+                    if (CheckBox_Exe.IsChecked == true && checkBox_Umbenennen.IsChecked == true)
                     {
                         // Uses the same configured file name as the 7z command, so the hint names
                         // the attached file.
@@ -763,8 +768,11 @@ namespace VeldeFen
                 string err_message = "";
                 bool cb_AN = true;
                 bool cb_Betreff = true;
+                bool cb_Pwd = true;
                 if (TextBox_An.Text == "") { err_message = err_message + "- Emailadresse des Empfängers\n"; cb_AN = false; }
                 if (TextBox_Betreff.Text == "") { err_message = err_message + "- Betreff der Nachricht\n"; cb_Betreff = false; }
+                if (TextBox_Passwort.Text == "") { err_message = err_message + "- Passwort zur Verschlüsselung des Anhangs"; cb_Pwd = false; }
+                if (TextBox_Passwort.Text == "Passwort") { err_message = err_message + "- Passwort darf nicht \"Passwort\" sein"; cb_Pwd = false; }
 
 
                 // Prüfung ob alle Pflichtfelder ausgefüllt sind.
@@ -774,6 +782,7 @@ namespace VeldeFen
                     // Eingabefelder einfärben
                     if (cb_AN == false) TextBox_An.Background = Brushes.Bisque;
                     if (cb_Betreff == false) TextBox_Betreff.Background = Brushes.Bisque;
+                    if (cb_Pwd == false) TextBox_Passwort.Background = Brushes.Bisque;
                 }
                 else
                 {
@@ -798,11 +807,14 @@ namespace VeldeFen
                         {
                             Anhang_verschlüsseln.Start();
                             Anhang_verschlüsseln.WaitForExit();
+                            if (Anhang_verschlüsseln.ExitCode != 0) throw new Exception("7-Zip Rückgabewert " + Anhang_verschlüsseln.ExitCode);
                         }
                         catch (Exception ex)
                         {
                             System.Windows.MessageBox.Show("Emailanhang konnte nicht verschlüsselt werden!\nBitte installieren Sie atCrypt neu!", "Emailanhang konnte nicht verschlüsselt werden!", MessageBoxButton.OK, MessageBoxImage.Hand);
                             this.Log.EintragFehler("Emailversand via MAPI: Emailanhang konnte nicht verschlüsselt werden. Ursache: " + ex.Message);
+                            Anhang_verschlüsseln.Close();
+                            return;
                         }
                         Anhang_verschlüsseln.Close();
                     }
@@ -819,11 +831,14 @@ namespace VeldeFen
                         {
                             Anhang_verschlüsseln.Start();
                             Anhang_verschlüsseln.WaitForExit();
+                            if (Anhang_verschlüsseln.ExitCode != 0) throw new Exception("7-Zip Rückgabewert " + Anhang_verschlüsseln.ExitCode);
                         }
                         catch (Exception ex)
                         {
                             System.Windows.MessageBox.Show("Emailanhang konnte nicht verschlüsselt werden!\nBitte installieren Sie atCrypt neu!", "Emailanhang konnte nicht verschlüsselt werden!", MessageBoxButton.OK, MessageBoxImage.Hand);
                             this.Log.EintragFehler("Emailversand via MAPI: Emailanhang konnte nicht verschlüsselt werden. Ursache: " + ex.Message);
+                            Anhang_verschlüsseln.Close();
+                            return;
                         }
                         Anhang_verschlüsseln.Close();
                     }
@@ -846,6 +861,7 @@ namespace VeldeFen
                     }
 
                     m.AddRecipientTo(TextBox_An.Text);                                  //Adde Emailempfänger
+                    if (TextBox_CC.Text != "") m.AddRecipientCC(TextBox_CC.Text);
 
                     int my_MAPI = m.SendMailPopup(TextBox_Betreff.Text, body);       //Versende Email
                     Thread.Sleep(500);

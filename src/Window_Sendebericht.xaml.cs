@@ -30,8 +30,9 @@ namespace VeldeFen
 
         private void TreeView_Sendebericht_Loaded(object sender, RoutedEventArgs e)
         {
-            // Top-level folders are listed newest write time first. GetDirectories throws if the
-            // log folder does not exist.
+            // Top-level folders are listed newest write time first. Without a log folder the tree
+            // stays empty.
+            if (!Directory.Exists(log_Folder)) return;
             foreach (string s in Directory.GetDirectories(log_Folder).OrderByDescending(d => new DirectoryInfo(d).LastWriteTime))
             {
                 TreeViewItem item = new TreeViewItem();
@@ -70,14 +71,14 @@ namespace VeldeFen
                         item.Items.Add(subitem);
                     }
                     // Files follow folders, each group ordered by write time, but the descending
-                    // Header sort set below decides the order shown.
+                    // Header sort set below decides the order shown. Files get no placeholder, so
+                    // they show no expander.
                     foreach (string s in Directory.GetFiles(item.Tag.ToString()).OrderByDescending(d => new FileInfo(d).LastWriteTime))
                     {
                         TreeViewItem subitem = new TreeViewItem();
                         subitem.Header = s.Substring(s.LastIndexOf("\\") + 1);
                         subitem.Tag = s;
                         subitem.FontWeight = FontWeights.Normal;
-                        subitem.Items.Add(dummyNode);
                         subitem.Expanded += new RoutedEventHandler(folder_Expanded);
                         item.Items.Add(subitem);
                     }

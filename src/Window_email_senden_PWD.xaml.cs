@@ -155,16 +155,20 @@ namespace VeldeFen
                     try
                     {
                         smtpClient_PWD.Send(message_PWD);
+                        OutputParam = "OK";
                     }
 
                     catch (Exception ex)
                     {
-                        Log.EintragEreignis("Passwort konnte per Email nicht gesndet werden. Ursache: " + ex.Message);
+                        // The caller reads the message as OutputParam once the window has closed.
+                        OutputParam = ex.Message;
+                        Log.EintragFehler("Passwort konnte per Email nicht gesndet werden. Ursache: " + ex.Message);
                     }
                 }
                 catch (Exception sex)
                 {
-                    Log.EintragEreignis("Passwort konnte per Email nicht gesndet werden. Ursache: " + sex.Message);
+                    OutputParam = sex.Message;
+                    Log.EintragFehler("Passwort konnte per Email nicht gesndet werden. Ursache: " + sex.Message);
                 }
 
                 message_PWD.Dispose();

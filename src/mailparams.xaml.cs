@@ -94,9 +94,10 @@ namespace VeldeFen
             try
             {
                 TextRange documentTextRange = new TextRange(RichTextBox_Signatur.Document.ContentStart, RichTextBox_Signatur.Document.ContentEnd);
-                FileStream fileStream = new FileStream(Thread.GetDomain().BaseDirectory + @"settings\signatur.rtf", FileMode.Open);
-                documentTextRange.Load(fileStream, DataFormats.Rtf);
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(Thread.GetDomain().BaseDirectory + @"settings\signatur.rtf", FileMode.Open))
+                {
+                    documentTextRange.Load(fileStream, DataFormats.Rtf);
+                }
 
             }
             catch
@@ -198,10 +199,11 @@ namespace VeldeFen
             try
             {
                 TextRange documentTextRange = new TextRange(RichTextBox_Signatur.Document.ContentStart, RichTextBox_Signatur.Document.ContentEnd);
-                FileStream fileStream = new FileStream(Thread.GetDomain().BaseDirectory + @"settings\signatur.rtf", FileMode.Create);
-                documentTextRange.Save(fileStream, DataFormats.Rtf);
-                string savestate = fileStream.ToString();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(Thread.GetDomain().BaseDirectory + @"settings\signatur.rtf", FileMode.Create))
+                {
+                    documentTextRange.Save(fileStream, DataFormats.Rtf);
+                    string savestate = fileStream.ToString();
+                }
             }
             catch
             {
@@ -329,7 +331,8 @@ namespace VeldeFen
                 {
                     SMTPPort = Convert.ToInt32(SMTPPort_string);
                 }
-                catch { }
+                // Port 0 is refused below, so the test fails instead of using an old port.
+                catch { SMTPPort = 0; }
 
                 // setze die smtp Einstellungen auf SSL
                 if (MSMConfig.GetValue("mail_params", "SMTPCrypt") == "keinen")
@@ -389,6 +392,11 @@ namespace VeldeFen
                         OnChangeStatusMail("fehler");
                     }
                 }
+                finally
+                {
+                    nachricht.Dispose();
+                    emailer.Dispose();
+                }
             }
 
         }
@@ -430,7 +438,8 @@ namespace VeldeFen
 
         private void TextBox_SMTPPort_GotFocus(object sender, RoutedEventArgs e)
         {
-            TextBox_SMTPPort.Text = "";
+            // Selected rather than cleared, so typing replaces the port and leaving keeps it.
+            TextBox_SMTPPort.SelectAll();
             TextBox_SMTPPort.Background = Brushes.White;
         }
 
@@ -476,7 +485,7 @@ namespace VeldeFen
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 BitmapFrame frame = BitmapFrame.Create(bitmap);
                 encoder.Frames.Add(frame);
-                using (var filestream = File.OpenWrite(Thread.GetDomain().BaseDirectory + @"settings\image.jpg"))
+                using (var filestream = File.Create(Thread.GetDomain().BaseDirectory + @"settings\image.jpg"))
                 {
                     encoder.Save(filestream);
                 }

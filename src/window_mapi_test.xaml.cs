@@ -45,9 +45,9 @@ namespace VeldeFen
         {
             TextRange textrange = new TextRange(richTextBox_Nachricht.Document.ContentStart, richTextBox_Nachricht.Document.ContentEnd);
 
-            // All four inputs must be non-empty. The placeholder text counts as a message if the
-            // box never got focus.
-            if (this.textBox_empfaenger.Text != "" && this.textBox_betreff.Text != "" && this.textBox_Anhang.Text != "" && textrange.Text!= "") 
+            // All four inputs must be non-empty; an empty paragraph's line break counts as empty.
+            // The placeholder text counts as a message if the box never got focus.
+            if (this.textBox_empfaenger.Text != "" && this.textBox_betreff.Text != "" && this.textBox_Anhang.Text != "" && textrange.Text.Trim() != "") 
             {
                 SendFileTo.MAPI mapi = new SendFileTo.MAPI();
                 mapi.AddAttachment(this.textBox_Anhang.Text);
@@ -94,8 +94,9 @@ namespace VeldeFen
 
         private void richTextBox_Nachricht_GotFocus(object sender, RoutedEventArgs e)
         {
-            // Every focus gain clears the whole document, not only the placeholder.
+            // The first focus gain clears the placeholder; later ones keep the typed message.
             richTextBox_Nachricht.Document.Blocks.Clear();
+            richTextBox_Nachricht.GotFocus -= richTextBox_Nachricht_GotFocus;
         }
 
         private void button_Abbruch_Click(object sender, RoutedEventArgs e)

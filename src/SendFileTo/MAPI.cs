@@ -13,12 +13,14 @@ namespace SendFileTo
     {
         // Empfänger und Anhänge werden gesammelt und erst in SendMailPopup übergeben
         private List<string> empfaenger = new List<string>();
+        private List<int> empfaengerArt = new List<int>();         // MAPI_TO oder MAPI_CC je Empfänger
         private List<string> anhaenge = new List<string>();
         private int letzterFehler = 0;
 
         private const int MAPI_LOGON_UI = 0x00000001;
         private const int MAPI_DIALOG = 0x00000008;
         private const int MAPI_TO = 1;
+        private const int MAPI_CC = 2;
 
         // Namen der Simple MAPI Rückgabewerte 0 bis 26 (aus MAPI.h), 7 ist nicht belegt
         private static readonly string[] fehlerNamen = {
@@ -35,6 +37,13 @@ namespace SendFileTo
         public void AddRecipientTo(string address)
         {
             empfaenger.Add(address);
+            empfaengerArt.Add(MAPI_TO);
+        }
+
+        public void AddRecipientCC(string address)
+        {
+            empfaenger.Add(address);
+            empfaengerArt.Add(MAPI_CC);
         }
 
         public void AddAttachment(string path)
@@ -66,7 +75,7 @@ namespace SendFileTo
                     for (int i = 0; i < empfaenger.Count; i++)
                     {
                         MapiRecipDesc r = new MapiRecipDesc();
-                        r.recipClass = MAPI_TO;
+                        r.recipClass = empfaengerArt[i];
                         r.name = empfaenger[i];
                         r.address = "SMTP:" + empfaenger[i];           // Form [Adresstyp][Adresse]
                         Marshal.StructureToPtr(r, empfaengerListe + i * groesseEmpfaenger, false);
