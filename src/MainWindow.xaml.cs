@@ -158,7 +158,7 @@ namespace VeldeFen
                 {
                     if (System.IO.Directory.Exists(XMLValue))
                     {
-                        this.textBox_Anhang.Text = MSMConfig.GetValue("app_params", "attachment_path"); ;
+                        this.textBox_Anhang.Text = MSMConfig.GetValue("app_params", "attachment_path");
                     }
 
                     else
@@ -167,7 +167,7 @@ namespace VeldeFen
                         try
                         {
                             System.IO.Directory.CreateDirectory(XMLValue);
-                            this.textBox_Anhang.Text = MSMConfig.GetValue("app_params", "attachment_path"); ;
+                            this.textBox_Anhang.Text = MSMConfig.GetValue("app_params", "attachment_path");
                         }
                         catch (Exception ex)
                         {

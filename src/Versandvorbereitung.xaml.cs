@@ -120,7 +120,7 @@ namespace VeldeFen
                         groesse_zu_hoch = false;
                     }
                 } catch {
-                    Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!"); ;  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
+                    Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!");  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
                     Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit;
                     Label_Anhanggroesse.Foreground = System.Windows.Media.Brushes.Black;
                     groesse_zu_hoch = false;
@@ -295,7 +295,7 @@ namespace VeldeFen
                             groesse_zu_hoch = false;
                         }
                     } catch {
-                        Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!"); ;  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
+                        Log.EintragFehler("Fehler beim Ermitteln des Wertes für Warnschwelle Anhanggrösse!");  // Eintrag im Fehlerprotokoll, wenn Wert für MB in settings.xml nicht passt
                         Label_Anhanggroesse.Content = "Die Grösse der Dateien beträgt " + groesseZumAnzeigen + " " + messeinheit;
                         Label_Anhanggroesse.Foreground = System.Windows.Media.Brushes.Black;
                         groesse_zu_hoch = false;

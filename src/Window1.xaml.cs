@@ -130,7 +130,7 @@ namespace VeldeFen
                             client_pwd.Timeout = 100000000;
                             client_pwd.UseDefaultCredentials = false;
                             string SMTPUser = MSMConfig.GetValue("mail_params", "SMTPUser");
-                            client_pwd.Credentials = new NetworkCredential(SMTPUser, SMTPPassword) as ICredentialsByHost;
+                            client_pwd.Credentials = new NetworkCredential(SMTPUser, SMTPPassword);
 
                             System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress(MSMConfig.GetValue("mail_params", "SMTPSenderAdress"), MSMConfig.GetValue("mail_params", "SMTPName"));
                             using (System.Net.Mail.MailMessage mail_password = new System.Net.Mail.MailMessage())
@@ -177,7 +177,7 @@ namespace VeldeFen
                         client.Timeout = 100000000;
                         client.UseDefaultCredentials = false;
                         string SMTPUser2 = MSMConfig.GetValue("mail_params", "SMTPUser");
-                        client.Credentials = new NetworkCredential(SMTPUser2, SMTPPassword) as ICredentialsByHost;
+                        client.Credentials = new NetworkCredential(SMTPUser2, SMTPPassword);
 
                         System.Net.Mail.MailAddress from2 = new System.Net.Mail.MailAddress(MSMConfig.GetValue("mail_params", "SMTPSenderAdress"), MSMConfig.GetValue("mail_params", "SMTPName"));
                         using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())

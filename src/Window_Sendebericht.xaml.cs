@@ -143,13 +143,13 @@ namespace VeldeFen
                                 this.ListView_Sendebericht.Items.Add(
                                     new Sendebericht()
                                     {
-                                        uhrzeit = Sendeberichtsdatensatz[0].ToString() + " Uhr",
-                                        email_to = Sendeberichtsdatensatz[1].ToString(),
-                                        email_cc = Sendeberichtsdatensatz[2].ToString(),
-                                        versandart = Sendeberichtsdatensatz[3].ToString(),
-                                        passwort = Sendeberichtsdatensatz[4].ToString(),
-                                        betreff = Sendeberichtsdatensatz[5].ToString(),
-                                        status = Sendeberichtsdatensatz[6].ToString()
+                                        uhrzeit = Sendeberichtsdatensatz[0] + " Uhr",
+                                        email_to = Sendeberichtsdatensatz[1],
+                                        email_cc = Sendeberichtsdatensatz[2],
+                                        versandart = Sendeberichtsdatensatz[3],
+                                        passwort = Sendeberichtsdatensatz[4],
+                                        betreff = Sendeberichtsdatensatz[5],
+                                        status = Sendeberichtsdatensatz[6]
                                     }
                                 );
                             }

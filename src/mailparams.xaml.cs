@@ -215,17 +215,17 @@ namespace VeldeFen
 
         private void Image_Passwort_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TextBox_SMTPPasswort.PasswordChar = Convert.ToChar("\0");
+            TextBox_SMTPPasswort.PasswordChar = '\0';
         }
 
         private void Image_Passwort_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            TextBox_SMTPPasswort.PasswordChar = Convert.ToChar("*");
+            TextBox_SMTPPasswort.PasswordChar = '*';
         }
 
         private void TextBox_SMTPPasswort_Enter(object sender, EventArgs e)
         {
-            TextBox_SMTPPasswort.PasswordChar = Convert.ToChar("*");
+            TextBox_SMTPPasswort.PasswordChar = '*';
             TextBox_SMTPPasswort.BackColor = System.Drawing.Color.White;
         }
 
