@@ -183,11 +183,9 @@ namespace VeldeFen
                           XElement Parameter = item.Element("Parameter");
 
                           XAttribute Name = Parameter.Attribute("Name");
-                          string item3 = Maskieren(Name.Value);
-                          Ergebnis += item3;
+                          Ergebnis += Maskieren(Name.Value);
                           Ergebnis += "#";
-                          string item6 = Maskieren(email.Value);
-                          Ergebnis += item6;
+                          Ergebnis += Maskieren(email.Value);
                           Ergebnis += ";";
 
                      }

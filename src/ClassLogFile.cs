@@ -28,7 +28,6 @@ namespace VeldeFen
                  
                 DirectoryInfo Dir = new DirectoryInfo(Applikation_Folder);
                 FileInfo[] fi = Dir.GetFiles();
-                DateTime DateToday = DateTime.Now;
                 DateTime perviousDate = DateTime.Now.AddDays(-31);
             for (int i = 0; i <  fi.Length; i++) 
             {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 
 
 namespace VeldeFen {
@@ -20,7 +19,6 @@ namespace VeldeFen {
         public static string leere( string pfad ) {
 
             ClassLogFile Log = new ClassLogFile();
-            ClassMSMSettings MSMConfig = new ClassMSMSettings( Thread.GetDomain().BaseDirectory + "settings\\settings.xml" );
 
 
             int anzahl_dateien = Directory.GetFiles( pfad ).Length;

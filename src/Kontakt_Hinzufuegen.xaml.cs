@@ -178,7 +178,7 @@ namespace VeldeFen
 
             if (wichtige_fehlende_felder != "")
             {
-                MessageBoxResult popup_nrw = MessageBox.Show("Bitte noch folgende Pflichtfelder ausfüllen:\n\n" + wichtige_fehlende_felder, "Eingabe unvollständig!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show("Bitte noch folgende Pflichtfelder ausfüllen:\n\n" + wichtige_fehlende_felder, "Eingabe unvollständig!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 // Missing fields are marked Bisque. The SelectionChanged handlers reset a box to
                 // white once the user moves into it.
                 if (name_ok == false) TextBox_AngezeigterName.Background = Brushes.Bisque;
@@ -198,7 +198,7 @@ namespace VeldeFen
                 // Kontakt_Loaded.
                 if (TextBox_Passwort.Text.IndexOf("\"") != -1 || TextBox_Passwort.Text.IndexOf("#") != -1 || TextBox_Passwort.Text.IndexOf(";") != -1)  //prüfung der Sonderzeichen
                 {
-                    MessageBoxResult wrongChars_nrw = MessageBox.Show("Unerlaubte Zeichen im Passwort entdeckt!\nDie Sonderzeichen (\" # ;) können im Passwort nicht verwendet werden.\n\nBitte tragen Sie ein anderes Passwort ein,\noder lassen Sie eines durch atCrypt generieren.", "Unerlaubte Zeichen im Passwort", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show("Unerlaubte Zeichen im Passwort entdeckt!\nDie Sonderzeichen (\" # ;) können im Passwort nicht verwendet werden.\n\nBitte tragen Sie ein anderes Passwort ein,\noder lassen Sie eines durch atCrypt generieren.", "Unerlaubte Zeichen im Passwort", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     TextBox_Passwort.Background = Brushes.Bisque;
                 }                
                 else {
@@ -362,10 +362,9 @@ namespace VeldeFen
                     TextBox_AngezeigterName.Text = Uri.UnescapeDataString(field[0]);
                     TextBox_Emailadresse.Text = ist_mail;
                     TextBox_Passwort.Text = Uri.UnescapeDataString(field[1]);
-                    string sfx = field[2].ToString();
-                    // sfx, zip and rename here are locals shadowing the fields. The fields are set
-                    // by the Checked handlers that fire when IsChecked changes from false to true.
-                    if (sfx == "true")
+                    // The fields sfx, zip and rename are set by the Checked handlers that fire when
+                    // IsChecked changes from false to true.
+                    if (field[2] == "true")
                     {
                         CheckBox_Selbstentpackend.IsChecked = true;
                         CheckBox_Umbenennen.IsEnabled = true;
@@ -375,13 +374,11 @@ namespace VeldeFen
                         CheckBox_Selbstentpackend.IsChecked = false;
                         CheckBox_Umbenennen.IsEnabled = false;
                     }
-                    string zip = field[3].ToString();
-                    if (zip == "true") CheckBox_ZIP_Archiv.IsChecked = true;
+                    if (field[3] == "true") CheckBox_ZIP_Archiv.IsChecked = true;
                     else CheckBox_ZIP_Archiv.IsChecked = false;
-                    string rename = field[4].ToString();
                     // Umbenennen is set after Selbstentpackend so it is already enabled when the
                     // stored rename flag is true.
-                    if (rename == "true") CheckBox_Umbenennen.IsChecked = true;
+                    if (field[4] == "true") CheckBox_Umbenennen.IsChecked = true;
                     else CheckBox_Umbenennen.IsChecked = false;
                 }
             }
@@ -391,8 +388,7 @@ namespace VeldeFen
         {
             // Replacing the text fires TextChanged, enabling Save and, in edit mode, "Passwort
             // senden".
-            string generated_Password = Class_Passwort.Passwort();
-            TextBox_Passwort.Text = generated_Password;
+            TextBox_Passwort.Text = Class_Passwort.Passwort();
         }
 
         private void Button_Send_Now_Click(object sender, RoutedEventArgs e)

@@ -215,10 +215,7 @@ namespace VeldeFen
 
 
 
-                double mb = 12;
-                string slider = MSMConfig.GetValue("app_params", "warning_mb");
-                mb = Convert.ToDouble(slider);
-                slider_warnung_mb.Value = mb;
+                slider_warnung_mb.Value = Convert.ToDouble(MSMConfig.GetValue("app_params", "warning_mb"));
 
                 XMLValue = MSMConfig.GetValue("app_params", "mailsend");
 
@@ -563,8 +560,7 @@ namespace VeldeFen
         {
             CheckBox_Minimiert.IsEnabled = true;
             MSMConfig.SetValue("app_params", "autostart", "true");
-            string universeller_ordner = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string startup_ordner = universeller_ordner + @"\Microsoft\Windows\Start Menu\Programs\Startup\";
+            string startup_ordner = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Microsoft\Windows\Start Menu\Programs\Startup\";
             string targetPath = work_dir + "atCrypt.exe";
             string linkName = "atCrypt";
 
@@ -589,8 +585,7 @@ namespace VeldeFen
             CheckBox_Minimiert.IsChecked = false;
             MSMConfig.SetValue("app_params", "autostart", "false");
             MSMConfig.SetValue("app_params", "minimized", "false");
-            string universeller_ordner = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string startup_ordner = universeller_ordner + @"\Microsoft\Windows\Start Menu\Programs\Startup\";
+            string startup_ordner = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Microsoft\Windows\Start Menu\Programs\Startup\";
             try
             {
                 File.Delete(startup_ordner + "atCrypt.lnk");
@@ -625,7 +620,7 @@ namespace VeldeFen
         {
             mailparams emailparameter = new mailparams();
             emailparameter.OnChangeStatusMail += new mailparams.ChangeStatusMail(mapi_OnChangeStatusMail);
-            bool? dialog = emailparameter.ShowDialog();
+            emailparameter.ShowDialog();
 
 
 
@@ -689,10 +684,7 @@ namespace VeldeFen
 
         private void slider_warnung_mb_MouseLeave(object sender, MouseEventArgs e)
         {
-            string slider = MSMConfig.GetValue("app_params", "warning_mb");
-            double mbx = Math.Round(this.slider_warnung_mb.Value);
-            string mb = mbx.ToString();
-            MSMConfig.SetValue("app_params", "warning_mb", mb);
+            MSMConfig.SetValue("app_params", "warning_mb", Math.Round(this.slider_warnung_mb.Value).ToString());
         }
 
         private void Button_Lizenz_einlesen_Click(object sender, RoutedEventArgs e)
@@ -827,7 +819,6 @@ namespace VeldeFen
 
             bool inhalt_in_versandbox = Check_Versandboxinhalt_Set_Icon();
             this.Visibility = Visibility.Hidden;
-            string TEMP_DIR = Thread.GetDomain().BaseDirectory + @"temp\";
             if (inhalt_in_versandbox)
             {
                 Log.EintragEreignis("Inhalt beim starten von atCrypt im Verzeichnis \"" + MSMConfig.GetValue("app_params", "attachment_path") + "\" endeckt.");
@@ -876,8 +867,6 @@ namespace VeldeFen
                 ni.ShowBalloonTip(1, "atCrypt", "Neue Inhalte in der Versandbox.", System.Windows.Forms.ToolTipIcon.None); 
                 
                 Check_Versandboxinhalt_Set_Icon();
-                string name = e.Name;
-                WatcherChangeTypes wct = e.ChangeType;
 
                 lock (changedList)
                 {
@@ -1034,8 +1023,7 @@ namespace VeldeFen
         private void CreateLink()
         {
             string targetPath = MSMConfig.GetValue("app_params", "attachment_path");
-            string universeller_ordner = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            universeller_ordner = universeller_ordner + @"\";
+            string desktop_ordner = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\";
             string linkName = "atCrypt Versandbox";
 
 
@@ -1043,7 +1031,7 @@ namespace VeldeFen
 
             IWshRuntimeLibrary.WshShell wsh = new IWshRuntimeLibrary.WshShellClass();
             IWshRuntimeLibrary.IWshShortcut shortcut = wsh.CreateShortcut(
-                    universeller_ordner + linkName + ".lnk")
+                    desktop_ordner + linkName + ".lnk")
                     as IWshRuntimeLibrary.IWshShortcut;
             shortcut.TargetPath = targetPath;
             shortcut.IconLocation = System.Threading.Thread.GetDomain().BaseDirectory + "res\\versandbox.ico";
@@ -1061,8 +1049,7 @@ namespace VeldeFen
         private void DeleteLink()
         {
             MSMConfig.SetValue("app_params", "desktoplink", "false");
-            string universeller_ordner = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            string desktop_ordner = universeller_ordner + @"\";
+            string desktop_ordner = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\";
             try
             {
                 File.Delete(desktop_ordner + "atCrypt Versandbox.lnk");
@@ -1210,7 +1197,7 @@ namespace VeldeFen
 
         private void radioButton_MAPI_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult result = System.Windows.MessageBox.Show("Bitte Beachten:" + "\n" + "In dieser Einstellung erfolgt der Emailversand über einen lokal installierten Emailclient." + "\n\n" + "Stellen Sie sicher, daß ein Emailclient auf Ihren Computer installiert und konfiguriert wurde." + "\n" + "Der Emailclient sollte permanennt geöffnet sein, während Sie mit atCrypt arbeiten." + "\n\n" + "Ihre atCrypt Signatur ist in dieser Einstellung nicht verfügbar.", "atCrypt MAPI  Modus", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            System.Windows.MessageBox.Show("Bitte Beachten:" + "\n" + "In dieser Einstellung erfolgt der Emailversand über einen lokal installierten Emailclient." + "\n\n" + "Stellen Sie sicher, daß ein Emailclient auf Ihren Computer installiert und konfiguriert wurde." + "\n" + "Der Emailclient sollte permanennt geöffnet sein, während Sie mit atCrypt arbeiten." + "\n\n" + "Ihre atCrypt Signatur ist in dieser Einstellung nicht verfügbar.", "atCrypt MAPI  Modus", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         private static IList<string> changedList;

@@ -79,7 +79,6 @@ namespace VeldeFen
 
             // Prüfen ob überwachung der Anhanggrössen aktiviert ist
             String warning = MSMConfig.GetValue( "app_params", "warning" );
-            DirectorySize DZ = new DirectorySize();
             // This one total feeds both the displayed size and the threshold test below.
             long anhanggroesse = DirectorySize.GetDirectorySize( attachment_pfad, true ); // Gesamter Anhanggrösse ermitteln ( wird unten noch gebraucht )
 
@@ -214,13 +213,12 @@ namespace VeldeFen
         /// Methode wird aufgerufen sobald der Button zum löschen eines Eintrages in der Versandbox betätigt wird.
         /// </summary>
         private void button_del_Click( object sender, RoutedEventArgs e ) {
-            TreeView treeView = TreeView_Dateien;
             // No SelectedValuePath is set, so SelectedValue is the selected item itself. The test
             // below therefore just means "something is selected". A null SelectedItem casts to
             // null without throwing.
-            TreeViewItem itemSelected = (TreeViewItem)treeView.SelectedItem;
+            TreeViewItem itemSelected = (TreeViewItem)TreeView_Dateien.SelectedItem;
 
-            if( treeView.SelectedValue != null ) {
+            if( TreeView_Dateien.SelectedValue != null ) {
 
                 MessageBoxResult MsgBoxResult = MessageBox.Show( "Soll " + itemSelected.Header.ToString() + " aus der Versandbox gelöscht werden?", "Inhalt löschen?", MessageBoxButton.YesNo, MessageBoxImage.Question );
 
@@ -265,7 +263,6 @@ namespace VeldeFen
 
                 // Prüfen ob überwachung der Anhanggrössen aktiviert ist
                 String warning = MSMConfig.GetValue( "app_params", "warning" );
-                DirectorySize DZ = new DirectorySize();
                 // From here on this repeats the size display and threshold logic of
                 // TreeView_Dateien_Loaded. Any change to units, threshold or label must be made in
                 // both places.

@@ -140,8 +140,7 @@ namespace VeldeFen
                 try
                 {
                     // RTF einlesen.
-                    TextRange range;
-                    range = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd);
+                    TextRange range = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd);
                     using (FileStream fStream = new FileStream(AppDomain.CurrentDomain.BaseDirectory + @"settings\" + "signatur.rtf", FileMode.Open))
                     {
                         // Load replaces the whole document with the RTF content.
@@ -361,8 +360,6 @@ namespace VeldeFen
             Kontakte_Liste kontakteListDialog = new Kontakte_Liste();
             kontakteListDialog.mailto = true;
             kontakteListDialog.ShowDialog();
-
-            string empfaenger = kontakteListDialog.email;
             // A cancelled dialog keeps the entered CC.
             if (!kontakteListDialog.abbruch) TextBox_CC.Text = kontakteListDialog.email;
         }
@@ -372,8 +369,6 @@ namespace VeldeFen
             Kontakte_Liste kontakteListDialog = new Kontakte_Liste();
             kontakteListDialog.mailto = true;
             kontakteListDialog.ShowDialog();
-
-            string empfaenger = kontakteListDialog.email;
             // On cancel the format falls back to a plain self-extracting EXE, with no ZIP and no
             // rename. The entered recipient and password are kept.
             if (kontakteListDialog.abbruch)
@@ -404,8 +399,6 @@ namespace VeldeFen
             Kontakte_Liste kontakteListDialog = new Kontakte_Liste();
             kontakteListDialog.mailto = true;
             kontakteListDialog.ShowDialog();
-
-            string empfaenger = kontakteListDialog.email;
             // Same cancel and ordering rules as in Button_AN_Click.
             if (kontakteListDialog.abbruch)
             {
@@ -438,8 +431,7 @@ namespace VeldeFen
         private void Button_Passwort_Generate_Click(object sender, RoutedEventArgs e)
         {
             // Erstelle ein zufälliges komplexes Passwort.
-            string newpass = Class_Passwort.Passwort();
-            TextBox_Passwort.Text = newpass;
+            TextBox_Passwort.Text = Class_Passwort.Passwort();
         }
 
         private void CheckBox_2Mail_Checked(object sender, RoutedEventArgs e)
@@ -672,9 +664,8 @@ namespace VeldeFen
                     MemoryStream buffer = new MemoryStream();
                     try
                     {
-                        TextRange range;
                         // get the full range of text in the editor.
-                        range = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd);
+                        TextRange range = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd);
                         // save the content as rich text to the buffer.
                         range.Save(buffer, DataFormats.Rtf);
                         // now jump to the beginning of that buffer.

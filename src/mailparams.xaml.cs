@@ -58,8 +58,6 @@ namespace VeldeFen
         {
             Log.EintragEreignis("SMTP Konfiguration -> Konfigurationsformular gestartet");
 
-            System.Windows.Forms.TextBox Text = new System.Windows.Forms.TextBox();
-
             ComboBox_fontFamily.ItemsSource = Fonts.SystemFontFamilies;
             ComboBox_fontSize.ItemsSource = FontSizes;
 
@@ -159,7 +157,7 @@ namespace VeldeFen
             if (image != null)
             {
                 TextPointer Cursorposition = RichTextBox_Signatur.CaretPosition.GetInsertionPosition(LogicalDirection.Forward);
-                Floater Floater = new Floater(new BlockUIContainer(image), Cursorposition);
+                new Floater(new BlockUIContainer(image), Cursorposition);
             }
         }
 
@@ -202,7 +200,6 @@ namespace VeldeFen
                 using (FileStream fileStream = new FileStream(Thread.GetDomain().BaseDirectory + @"settings\signatur.rtf", FileMode.Create))
                 {
                     documentTextRange.Save(fileStream, DataFormats.Rtf);
-                    string savestate = fileStream.ToString();
                 }
             }
             catch
