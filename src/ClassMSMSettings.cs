@@ -84,47 +84,47 @@ namespace VeldeFen
                     try
                     {
                         // Pfadangaben laden
-                        String path = Thread.GetDomain().BaseDirectory + "settings";
-                        String path2 = Thread.GetDomain().BaseDirectory + "temp";
-                        String path3 = Thread.GetDomain().BaseDirectory + "mail";
-                        String path4 = Thread.GetDomain().BaseDirectory + "log";
-                        String path5 = Thread.GetDomain().BaseDirectory + @"log\Application";
-                        String path6 = Thread.GetDomain().BaseDirectory + @"log\History";
+                        String settings_ordner = Thread.GetDomain().BaseDirectory + "settings";
+                        String temp_ordner = Thread.GetDomain().BaseDirectory + "temp";
+                        String mail_ordner = Thread.GetDomain().BaseDirectory + "mail";
+                        String log_ordner = Thread.GetDomain().BaseDirectory + "log";
+                        String application_log_ordner = Thread.GetDomain().BaseDirectory + @"log\Application";
+                        String history_ordner = Thread.GetDomain().BaseDirectory + @"log\History";
                        
                         // Prüft ob Ordnerstruktur im BaseDirectory vorhanden, ansonsten wird gleich ein neuer erstellt
 
-                        bool exists = System.IO.Directory.Exists(path);
+                        bool exists = System.IO.Directory.Exists(settings_ordner);
                         if (!exists)
                         {
-                            System.IO.Directory.CreateDirectory(path);
+                            System.IO.Directory.CreateDirectory(settings_ordner);
                         }
-                        exists = System.IO.Directory.Exists(path2);
+                        exists = System.IO.Directory.Exists(temp_ordner);
                         if (!exists)
                         {
-                            System.IO.Directory.CreateDirectory(path2);
+                            System.IO.Directory.CreateDirectory(temp_ordner);
                         }
-                        exists = System.IO.Directory.Exists(path3);
+                        exists = System.IO.Directory.Exists(mail_ordner);
                         if (!exists)
                         {
-                            System.IO.Directory.CreateDirectory(path3);
-                        }
-
-                        exists = System.IO.Directory.Exists(path4);
-                        if (!exists)
-                        {
-                            System.IO.Directory.CreateDirectory(path4);
+                            System.IO.Directory.CreateDirectory(mail_ordner);
                         }
 
-                        exists = System.IO.Directory.Exists(path5);
+                        exists = System.IO.Directory.Exists(log_ordner);
                         if (!exists)
                         {
-                            System.IO.Directory.CreateDirectory(path5);
+                            System.IO.Directory.CreateDirectory(log_ordner);
                         }
 
-                        exists = System.IO.Directory.Exists(path6);
+                        exists = System.IO.Directory.Exists(application_log_ordner);
                         if (!exists)
                         {
-                            System.IO.Directory.CreateDirectory(path6);
+                            System.IO.Directory.CreateDirectory(application_log_ordner);
+                        }
+
+                        exists = System.IO.Directory.Exists(history_ordner);
+                        if (!exists)
+                        {
+                            System.IO.Directory.CreateDirectory(history_ordner);
                         }
 
                         // Prüft ob Ordner atCrypt Versandbox im Bilder-Ordner schon angelegt ist. Falls nein wird dieser im Bilder-Ordner angelegt,
@@ -132,7 +132,7 @@ namespace VeldeFen
 
                         DirectoryInfo dir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
 
-                        String xml_pfad = "";
+                        String versandbox_pfad = "";
                         if (!dir.ToString().StartsWith(@"\\"))
                         {
                             DriveInfo info = new DriveInfo(dir.Root.ToString());
@@ -144,7 +144,7 @@ namespace VeldeFen
                                 {
                                     System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures) + @"\atCrypt Versandbox");
                                 }
-                                xml_pfad = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures) + @"\atCrypt Versandbox";
+                                versandbox_pfad = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures) + @"\atCrypt Versandbox";
 
 
                             }
@@ -155,7 +155,7 @@ namespace VeldeFen
                                 {
                                     System.IO.Directory.CreateDirectory(Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox");
                                 }
-                                xml_pfad = Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox";
+                                versandbox_pfad = Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox";
                             }
 
                         }
@@ -166,7 +166,7 @@ namespace VeldeFen
                             {
                                 System.IO.Directory.CreateDirectory(Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox");
                             }
-                            xml_pfad = Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox";
+                            versandbox_pfad = Thread.GetDomain().BaseDirectory + @"atCrypt Versandbox";
                         }
 
                        Log.EintragWarnung("Konfiguration -> settings.xml nicht Vorhanden! settings.xml wird mit Standardwerten erstellt");
@@ -187,7 +187,7 @@ namespace VeldeFen
                     
                         writer.WriteStartElement("app_params");
                         writer.WriteElementString("version", "leer");
-                        writer.WriteElementString("attachment_path",  xml_pfad);
+                        writer.WriteElementString("attachment_path",  versandbox_pfad);
                         writer.WriteElementString("desktoplink", "false");
                         writer.WriteElementString("warning", "true");
                         writer.WriteElementString("warning_mb", "10");
