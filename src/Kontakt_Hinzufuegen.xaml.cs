@@ -204,16 +204,16 @@ namespace VeldeFen
                 else {
                     if (pw_komplex == false)
                     {
-                        MessageBoxResult pw_unkomplex_popup_nrw = MessageBox.Show("Das Kennwort entspricht nicht der atCrypt Komplexitätsrichtlinie!\n\nDas Kennwort sollte mindestens 12 Zeichen lang sein und bestehen aus:\n- mindestens einem Großbuchstaben\n- mindestens einem Kleinbuchstaben\n- mindestens einer Zahl.\n\nAchtung:\ndie Sonderzeichen \" ; und # dürfen nicht enthalten sein!\n\nWollen Sie ein neues, sicheres Passwort verwenden?", "Kennwortkomplexität nicht ausreichend!", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        MessageBoxResult pw_unkomplex_popup = MessageBox.Show("Das Kennwort entspricht nicht der atCrypt Komplexitätsrichtlinie!\n\nDas Kennwort sollte mindestens 12 Zeichen lang sein und bestehen aus:\n- mindestens einem Großbuchstaben\n- mindestens einem Kleinbuchstaben\n- mindestens einer Zahl.\n\nAchtung:\ndie Sonderzeichen \" ; und # dürfen nicht enthalten sein!\n\nWollen Sie ein neues, sicheres Passwort verwenden?", "Kennwortkomplexität nicht ausreichend!", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-                        if (pw_unkomplex_popup_nrw == MessageBoxResult.Yes)
+                        if (pw_unkomplex_popup == MessageBoxResult.Yes)
                         {
                             // Clearing the text fires TextChanged, which also disables "Passwort
                             // senden" until a new password is entered.
                             TextBox_Passwort.Text = "";
                             TextBox_Passwort.Background = Brushes.Bisque;
                         }
-                        else if (pw_unkomplex_popup_nrw == MessageBoxResult.No)
+                        else if (pw_unkomplex_popup == MessageBoxResult.No)
                         {
                             // CreateContact has three meaningful results: the address itself when
                             // the contact already exists, "ok" when a new contact was stored, and
@@ -225,11 +225,11 @@ namespace VeldeFen
                             // because the dialog was opened for that contact.
                             if (rc_create_kontakt == TextBox_Emailadresse.Text && modify == false)
                             {
-                                MessageBoxResult is_kontakt_in_table_popup_nrw = MessageBox.Show("Die Emailadresse\n\n- " + TextBox_Emailadresse.Text + "\n\nist bereits in der Kontaktliste vorhanden!\nSoll der Kontakt  aktualisiert werden?", "Kontakt aktualisieren?", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                                if (is_kontakt_in_table_popup_nrw == MessageBoxResult.Yes)
+                                MessageBoxResult is_kontakt_in_table_popup = MessageBox.Show("Die Emailadresse\n\n- " + TextBox_Emailadresse.Text + "\n\nist bereits in der Kontaktliste vorhanden!\nSoll der Kontakt  aktualisiert werden?", "Kontakt aktualisieren?", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                if (is_kontakt_in_table_popup == MessageBoxResult.Yes)
                                 {
-                                    string rc_modify_kontakt1 = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
-                                    if (rc_modify_kontakt1 == "ok")
+                                    string rc_modify_kontakt = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
+                                    if (rc_modify_kontakt == "ok")
                                     {
                                         MessageBox.Show("Kontakt erfolgreich aktualisiert.", "atCrypt - Kontakt aktualisiert", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                         // The dialog closes only on success. On a failed update it
@@ -245,8 +245,8 @@ namespace VeldeFen
                             }
                             else if (rc_create_kontakt == TextBox_Emailadresse.Text && modify == true)
                             {
-                                string rc_modify_kontakt2 = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
-                                if (rc_modify_kontakt2 == "ok")
+                                string rc_modify_kontakt = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
+                                if (rc_modify_kontakt == "ok")
                                 {
                                     MessageBox.Show("Kontakt erfolgreich aktualisiert.", "atCrypt - Kontakt aktualisiert", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                     Close();
@@ -275,11 +275,11 @@ namespace VeldeFen
                         string rc_create_kontakt = ClassKontakt.CreateContact(TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
                         if (rc_create_kontakt == TextBox_Emailadresse.Text && modify == false)
                         {
-                            MessageBoxResult is_kontakt_in_table_popup_nrw = MessageBox.Show("Die Emailadresse\n\n- " + TextBox_Emailadresse.Text + "\n\nist bereits in der Kontaktliste vorhanden!\nSoll der Kontakt  aktualisiert werden?", "Kontakt aktualisieren?", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                            if (is_kontakt_in_table_popup_nrw == MessageBoxResult.Yes)
+                            MessageBoxResult is_kontakt_in_table_popup = MessageBox.Show("Die Emailadresse\n\n- " + TextBox_Emailadresse.Text + "\n\nist bereits in der Kontaktliste vorhanden!\nSoll der Kontakt  aktualisiert werden?", "Kontakt aktualisieren?", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                            if (is_kontakt_in_table_popup == MessageBoxResult.Yes)
                             {
-                                string rc_modify_kontakt1 = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
-                                if (rc_modify_kontakt1 == "ok")
+                                string rc_modify_kontakt = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
+                                if (rc_modify_kontakt == "ok")
                                 {
                                     MessageBox.Show("Kontakt erfolgreich aktualisiert.", "MSM - Kontakt aktualisiert", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                     Close();
@@ -293,8 +293,8 @@ namespace VeldeFen
                         }
                         else if (rc_create_kontakt == TextBox_Emailadresse.Text && modify == true)
                         {
-                            string rc_modify_kontakt2 = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
-                            if (rc_modify_kontakt2 == "ok")
+                            string rc_modify_kontakt = ClassKontakt.ModifyContact(rc_create_kontakt, TextBox_AngezeigterName.Text, TextBox_Emailadresse.Text, TextBox_Passwort.Text, senden_per_mail, sfx, rename, zip);
+                            if (rc_modify_kontakt == "ok")
                             {
                                 MessageBox.Show("Kontakt erfolgreich aktualisiert.", "MSM - Kontakt aktualisiert", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                 Close();

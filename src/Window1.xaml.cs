@@ -160,8 +160,8 @@ namespace VeldeFen
                             SMTPPassword = SMTPPassword + (Char)(password_verschluesselt_alt[i] - 2);
                         }
 
-                        string SMTPPort_String2 = MSMConfig.GetValue("mail_params", "SMTPPort");
-                        SMTPPort = System.Convert.ToInt32(SMTPPort_String2);
+                        string SMTPPort_String = MSMConfig.GetValue("mail_params", "SMTPPort");
+                        SMTPPort = System.Convert.ToInt32(SMTPPort_String);
 
                         if (MSMConfig.GetValue("mail_params", "SMTPCrypt") == "keinen")
                         {
@@ -176,10 +176,10 @@ namespace VeldeFen
                         client.Host = MSMConfig.GetValue("mail_params", "SMTPServerAdress");
                         client.Timeout = 100000000;
                         client.UseDefaultCredentials = false;
-                        string SMTPUser2 = MSMConfig.GetValue("mail_params", "SMTPUser");
-                        client.Credentials = new NetworkCredential(SMTPUser2, SMTPPassword);
+                        string SMTPUser = MSMConfig.GetValue("mail_params", "SMTPUser");
+                        client.Credentials = new NetworkCredential(SMTPUser, SMTPPassword);
 
-                        System.Net.Mail.MailAddress from2 = new System.Net.Mail.MailAddress(MSMConfig.GetValue("mail_params", "SMTPSenderAdress"), MSMConfig.GetValue("mail_params", "SMTPName"));
+                        System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress(MSMConfig.GetValue("mail_params", "SMTPSenderAdress"), MSMConfig.GetValue("mail_params", "SMTPName"));
                         using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())
                         {
                             // CC is only added when non-empty, since adding an empty string to the
@@ -188,7 +188,7 @@ namespace VeldeFen
                                 mail.CC.Add(this.CC);
                             mail.To.Add(this.An);
 
-                            mail.From = from2;
+                            mail.From = from;
 
                             mail.Subject = this.Betreff;
                             mail.IsBodyHtml = true;

@@ -244,10 +244,10 @@ namespace VeldeFen
             else
             {
                 // Prüfung, ob Kennwort der Komplexitätsrichtlinie entspricht:
-                bool pwd_ispassswordcomplexity = Class_Passwort.ValidatePassword(TextBox_Passwort.Text);
+                bool pwd_ispasswordcomplexity = Class_Passwort.ValidatePassword(TextBox_Passwort.Text);
                 // With password_komplex set to "false" the complexity check is skipped, but the
                 // character check below still applies.
-                if (MSMConfig.GetValue("app_params", "password_komplex") == "false") pwd_ispassswordcomplexity = true;
+                if (MSMConfig.GetValue("app_params", "password_komplex") == "false") pwd_ispasswordcomplexity = true;
 
                 // Allowed characters exclude the double quote and the backslash. That lets the
                 // password go inside double quotes on the 7z command line unchanged. The pattern
@@ -261,7 +261,7 @@ namespace VeldeFen
                 }
                 else
                 {
-                    if (!pwd_ispassswordcomplexity)
+                    if (!pwd_ispasswordcomplexity)
                     {
                         // Answering Yes clears the password and marks the field for a new entry.
                         // Answering No sends with the weak password.
@@ -276,7 +276,7 @@ namespace VeldeFen
                             Send_Mail();
                         }
                     }
-                    else if (pwd_ispassswordcomplexity)
+                    else if (pwd_ispasswordcomplexity)
                     {
                         Send_Mail();
                     }
@@ -699,24 +699,24 @@ namespace VeldeFen
 
                     // Email Versand
                     string Versand_Status = "";
-                    Window1 Send_Dia1 = new Window1();
+                    Window1 Send_Dia = new Window1();
                     if (CheckBox_2Mail.IsChecked == true)
                     {
-                        Send_Dia1.Send_PWD = true;
+                        Send_Dia.Send_PWD = true;
                         // The second mail contains the subject and the password, followed by the
                         // same footer as the main mail.
-                        Send_Dia1.body_PWD = "<font size=\"1\">Guten Tag,<br><br>Sie haben von uns eine Email erhalten mit dem Betreff:<br><b>" + TextBox_Betreff.Text + "</b> und einem verschlüsselten Anhang.<br>Um diesen Anhang zu entschlüsseln, benutzen Sie bitte das folgende Passwort:<br><b>" + TextBox_Passwort.Text + "</font></b><br><br>" + LastString;
-                        Send_Dia1.Betreff_PWD = "atCrypt Passwort zu: \"" + TextBox_Betreff.Text + "\"";
+                        Send_Dia.body_PWD = "<font size=\"1\">Guten Tag,<br><br>Sie haben von uns eine Email erhalten mit dem Betreff:<br><b>" + TextBox_Betreff.Text + "</b> und einem verschlüsselten Anhang.<br>Um diesen Anhang zu entschlüsseln, benutzen Sie bitte das folgende Passwort:<br><b>" + TextBox_Passwort.Text + "</font></b><br><br>" + LastString;
+                        Send_Dia.Betreff_PWD = "atCrypt Passwort zu: \"" + TextBox_Betreff.Text + "\"";
                     }
-                    Send_Dia1.An = TextBox_An.Text;
-                    Send_Dia1.CC = TextBox_CC.Text;
-                    Send_Dia1.Betreff = TextBox_Betreff.Text;
-                    Send_Dia1.Mail = mailbody_html;
+                    Send_Dia.An = TextBox_An.Text;
+                    Send_Dia.CC = TextBox_CC.Text;
+                    Send_Dia.Betreff = TextBox_Betreff.Text;
+                    Send_Dia.Mail = mailbody_html;
                     // Hidden rather than closed, so the fields are still readable after the dialog
                     // returns.
                     this.Visibility = Visibility.Hidden;
-                    Send_Dia1.ShowDialog();
-                    Versand_Status = Send_Dia1.OutputParam;
+                    Send_Dia.ShowDialog();
+                    Versand_Status = Send_Dia.OutputParam;
                     // Anything but "OK" counts as failure and is logged as the cause.
                     if (Versand_Status != "OK")
                     {
@@ -837,7 +837,7 @@ namespace VeldeFen
                     //Fenster minimieren.
                     Window_Email_verfassen.WindowState = WindowState.Minimized;
 
-                    SendFileTo.MAPI m = new SendFileTo.MAPI();
+                    SendFileTo.MAPI mapi = new SendFileTo.MAPI();
 
                     // Richbox Text nach string umwandeln.
                     string body = new TextRange(RichTextBox_Mail.Document.ContentStart, RichTextBox_Mail.Document.ContentEnd).Text;
@@ -848,18 +848,18 @@ namespace VeldeFen
                     // and "Als ZIP" checked, the mail carries both archives.
                     foreach (FileInfo item in dInfo.GetFiles())
                     {
-                        m.AddAttachment(install_dir + "\\temp\\" + item.Name);
+                        mapi.AddAttachment(install_dir + "\\temp\\" + item.Name);
                     }
 
-                    m.AddRecipientTo(TextBox_An.Text);                                  //Adde Emailempfänger
-                    if (TextBox_CC.Text != "") m.AddRecipientCC(TextBox_CC.Text);
+                    mapi.AddRecipientTo(TextBox_An.Text);                                  //Adde Emailempfänger
+                    if (TextBox_CC.Text != "") mapi.AddRecipientCC(TextBox_CC.Text);
 
-                    int my_MAPI = m.SendMailPopup(TextBox_Betreff.Text, body);       //Versende Email
+                    int rc_mapi = mapi.SendMailPopup(TextBox_Betreff.Text, body);       //Versende Email
                     Thread.Sleep(500);
 
                     // Simple MAPI returns 0 on success. A user abort in the mail client is
                     // non-zero and lands in the error branch.
-                    if (my_MAPI == 0) //Erfolgreiche Übergabe an MAPI - Client
+                    if (rc_mapi == 0) //Erfolgreiche Übergabe an MAPI - Client
                     {
                         this.mailversand_ok = true;
                         this.OutputParam = "OK";
@@ -873,7 +873,7 @@ namespace VeldeFen
                             class_Sendebericht.EintragEreignis(TextBox_An.Text, TextBox_CC.Text, "MAPI", TextBox_Passwort.Text, TextBox_Betreff.Text, "übergeben");
                         }
                     }
-                    else if (my_MAPI != 0) //Fehler: Übergabe an MAPI-Client nicht erfolgreich oder vom Nutzer abgebrochen.
+                    else if (rc_mapi != 0) //Fehler: Übergabe an MAPI-Client nicht erfolgreich oder vom Nutzer abgebrochen.
                     {
                         System.Windows.MessageBox.Show("Fehler bei Übergabe an externen Emailclient,\noder Abbruch durch Benutzer.!\n\nStellen Sie sicher, daß ein Emailclient auf Ihrem Computer\ninstalliert und konfiguriert ist.", "Email konnte nicht übergeben werden!", MessageBoxButton.OK, MessageBoxImage.Hand);
                         this.Log.EintragFehler("Emailversand via MAPI: Email an: "+ TextBox_An.Text + " konnte an Emailclient nicht übergeben werden.");
