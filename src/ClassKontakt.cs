@@ -235,7 +235,7 @@ namespace VeldeFen
             }
         }
 
-        public static string GetContact(string oldemail)
+        public static string GetContact(string email)
         {
             // Dateipfad und -namen angeben 
             string file = Thread.GetDomain().BaseDirectory + @"settings\contacts.xml";
@@ -250,7 +250,7 @@ namespace VeldeFen
                 XDocument doc = XDocument.Load(file);
                 XElement root = doc.Element("Contacts");
                 var xmllist = from el in root.Elements("Contact")
-                              where (string)el.Attribute("Email") == oldemail
+                              where (string)el.Attribute("Email") == email
                               select el;
                 foreach (XElement item in xmllist)
                 {

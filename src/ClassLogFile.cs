@@ -28,10 +28,10 @@ namespace VeldeFen
                  
                 DirectoryInfo Dir = new DirectoryInfo(Applikation_Folder);
                 FileInfo[] fi = Dir.GetFiles();
-                DateTime perviousDate = DateTime.Now.AddDays(-31);
+                DateTime previousDate = DateTime.Now.AddDays(-31);
             for (int i = 0; i <  fi.Length; i++) 
             {
-               if (fi[i].LastWriteTime < perviousDate)
+               if (fi[i].LastWriteTime < previousDate)
                {
                   File.Delete(Applikation_Folder  + @"\" + fi[i].Name);
                 }

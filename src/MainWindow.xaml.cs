@@ -619,14 +619,14 @@ namespace VeldeFen
         private void button_Emailparameter_setzten_Click(object sender, RoutedEventArgs e)
         {
             mailparams emailparameter = new mailparams();
-            emailparameter.OnChangeStatusMail += new mailparams.ChangeStatusMail(mapi_OnChangeStatusMail);
+            emailparameter.OnChangeStatusMail += new mailparams.ChangeStatusMail(emailparameter_OnChangeStatusMail);
             emailparameter.ShowDialog();
 
 
 
         }
 
-        private void mapi_OnChangeStatusMail(string wert)
+        private void emailparameter_OnChangeStatusMail(string wert)
         {
             if (wert == "ok")
             {
@@ -655,8 +655,8 @@ namespace VeldeFen
             try
             {
                 System.Windows.Forms.FolderBrowserDialog fb = new System.Windows.Forms.FolderBrowserDialog();
-                System.Windows.Forms.DialogResult result1 = fb.ShowDialog();
-                if (result1 == System.Windows.Forms.DialogResult.OK)
+                System.Windows.Forms.DialogResult result = fb.ShowDialog();
+                if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     // textBox_Anhang_TextChanged checks the folder and empties the box if it is refused.
                     textBox_Anhang.Text = fb.SelectedPath;

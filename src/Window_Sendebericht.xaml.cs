@@ -19,7 +19,7 @@ namespace VeldeFen
         /// folder_Expanded replaces it with the real contents on first expansion.
         /// </summary>
         private object dummyNode = null;
-        public string SelectedImagePath { get; set; }
+        public string SelectedLogPath { get; set; }
 
         ClassLogFile Log = new ClassLogFile();
 
@@ -106,7 +106,7 @@ namespace VeldeFen
             this.ListView_Sendebericht.Items.Clear();
             if (item != null)
             {
-                SelectedImagePath = "";
+                SelectedLogPath = "";
                 string path = "";
                 string temp_path = "";
                 // Walks from the selected node up to its top-level node, prepending each header
@@ -119,15 +119,15 @@ namespace VeldeFen
                     {
                         temp_path = "";
                     }
-                    SelectedImagePath = path + temp_path + SelectedImagePath;
+                    SelectedLogPath = path + temp_path + SelectedLogPath;
                     temp_path = @"\";
                 } while (!item.Parent.GetType().Equals(typeof(TreeView)) && ((item = (TreeViewItem)item.Parent) != null));
                 // Any path containing ".log", also inside a folder name, is read as a report.
-                if (SelectedImagePath.Contains(".log"))
+                if (SelectedLogPath.Contains(".log"))
                 {
                     try
                     {
-                        string path_file = this.log_Folder + this.SelectedImagePath;
+                        string path_file = this.log_Folder + this.SelectedLogPath;
                         using (StreamReader reader = new StreamReader(path_file))
                         {
                             int i;

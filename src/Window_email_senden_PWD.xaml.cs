@@ -165,10 +165,10 @@ namespace VeldeFen
                         Log.EintragFehler("Passwort konnte per Email nicht gesndet werden. Ursache: " + ex.Message);
                     }
                 }
-                catch (Exception sex)
+                catch (Exception ex)
                 {
-                    OutputParam = sex.Message;
-                    Log.EintragFehler("Passwort konnte per Email nicht gesndet werden. Ursache: " + sex.Message);
+                    OutputParam = ex.Message;
+                    Log.EintragFehler("Passwort konnte per Email nicht gesndet werden. Ursache: " + ex.Message);
                 }
 
                 message_PWD.Dispose();

@@ -242,67 +242,67 @@ namespace VeldeFen
         private void Button_Test_Click(object sender, RoutedEventArgs e)
         {
             string Pflichtfelder = "";
-            bool is_TextBox_AbsenderName_empty = true;
-            bool is_TextBox_AbsenderEmail_empty = true;
-            bool is_TextBox_SMTPServer_empty = true;
-            bool is_TextBox_SMTPUser_empty = true;
-            bool is_TextBox_SMTPPasswort_empty = true;
-            bool is_TextBox_SMTPPort_empty = true;
-            bool is_TextBox_EmpfaengerAddr_empty = true;
+            bool is_TextBox_AbsenderName_filled = true;
+            bool is_TextBox_AbsenderEmail_filled = true;
+            bool is_TextBox_SMTPServer_filled = true;
+            bool is_TextBox_SMTPUser_filled = true;
+            bool is_TextBox_SMTPPasswort_filled = true;
+            bool is_TextBox_SMTPPort_filled = true;
+            bool is_TextBox_EmpfaengerAddr_filled = true;
 
             if (TextBox_AbsenderName.Text == "")
             {
                 Pflichtfelder = "- Absender Name\n";
-                is_TextBox_AbsenderName_empty = false;
+                is_TextBox_AbsenderName_filled = false;
             }
             if (TextBox_AbsenderEmail.Text == "")
             {
                 Pflichtfelder += "- Absender Emailadresse\n";
-                is_TextBox_AbsenderEmail_empty = false;
+                is_TextBox_AbsenderEmail_filled = false;
             }
             if (TextBox_SMTPServer.Text == "")
             {
                 Pflichtfelder += "- SMTP Server Adresse\n";
-                is_TextBox_SMTPServer_empty = false;
+                is_TextBox_SMTPServer_filled = false;
             }
             if (TextBox_SMTPUser.Text == "")
             {
                 Pflichtfelder += "- SMTP Benutzername\n";
-                is_TextBox_SMTPUser_empty = false;
+                is_TextBox_SMTPUser_filled = false;
             }
             if (TextBox_SMTPPasswort.Text == "" | MSMConfig.GetValue("mail_params", "SMTPPassword") == "")
             {
                 Pflichtfelder += "- SMTP Passwort\n";
-                is_TextBox_SMTPPasswort_empty = false;
+                is_TextBox_SMTPPasswort_filled = false;
             }
             if (TextBox_SMTPPort.Text == "")
             {
                 Pflichtfelder += "- SMTPPort\n";
-                is_TextBox_SMTPPort_empty = false;
+                is_TextBox_SMTPPort_filled = false;
             }
             if (TextBox_EmpfaengerAddr.Text == "" | TextBox_EmpfaengerAddr.Text == "Emailadresse Empfänger")
             {
                 Pflichtfelder += "- Empfänger Adresse\n";
-                is_TextBox_EmpfaengerAddr_empty = false;
+                is_TextBox_EmpfaengerAddr_filled = false;
             }
 
             if (Pflichtfelder != "")
             {
                 MessageBox.Show("Bitte noch folgende Pflichtfelder ausfüllen:\n\n" + Pflichtfelder, "Eingabe unvollständig!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
-                if (is_TextBox_AbsenderName_empty == false)
+                if (is_TextBox_AbsenderName_filled == false)
                     TextBox_AbsenderName.Background = Brushes.Bisque;
-                if (is_TextBox_AbsenderEmail_empty == false)
+                if (is_TextBox_AbsenderEmail_filled == false)
                     TextBox_AbsenderEmail.Background = Brushes.Bisque;
-                if (is_TextBox_SMTPServer_empty == false)
+                if (is_TextBox_SMTPServer_filled == false)
                     TextBox_SMTPServer.Background = Brushes.Bisque;
-                if (is_TextBox_SMTPUser_empty == false)
+                if (is_TextBox_SMTPUser_filled == false)
                     TextBox_SMTPUser.Background = Brushes.Bisque;
-                if (is_TextBox_SMTPPasswort_empty == false)
+                if (is_TextBox_SMTPPasswort_filled == false)
                     TextBox_SMTPPasswort.BackColor = System.Drawing.Color.Bisque;
-                if (is_TextBox_SMTPPort_empty == false)
+                if (is_TextBox_SMTPPort_filled == false)
                     TextBox_SMTPPort.Background = Brushes.Bisque;
-                if (is_TextBox_EmpfaengerAddr_empty == false)
+                if (is_TextBox_EmpfaengerAddr_filled == false)
                     TextBox_EmpfaengerAddr.Background = Brushes.Bisque;
             }
             else 

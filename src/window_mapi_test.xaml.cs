@@ -30,13 +30,13 @@ namespace VeldeFen
         /// </summary>
         private void button_dir_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog fbd = new Microsoft.Win32.OpenFileDialog();
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
 
-            bool? result = fbd.ShowDialog();
+            bool? result = dlg.ShowDialog();
 
             if (result == true)
             {
-                this.textBox_Anhang.Text  = fbd.FileName;
+                this.textBox_Anhang.Text  = dlg.FileName;
             }
 
     }
