@@ -153,13 +153,13 @@ namespace VeldeFen
             }
 
             // Dateien im TreeView einfügen
-            folders = Directory.GetFiles( attachment_pfad );
-            for( var i = 0; i < folders.Length; i++ ) {
+            String[] files = Directory.GetFiles( attachment_pfad );
+            for( var i = 0; i < files.Length; i++ ) {
                 // create new tree node
-                var folder = folders[i];
+                var file = files[i];
                 TreeViewItem item = new TreeViewItem();
-                item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
-                item.Tag = folder;                                                                      //pfad
+                item.Header = file.Substring( file.LastIndexOf( "\\" ) + 1 );
+                item.Tag = file;                                                                      //pfad
                 item.FontWeight = FontWeights.Normal;
                 item.Expanded += new RoutedEventHandler( folder_Expanded );
 
@@ -320,13 +320,13 @@ namespace VeldeFen
                 }
 
                 // Dateien im TreeView einfügen
-                folders = Directory.GetFiles( attachment_pfad );
-                for( var i = 0; i < folders.Length; i++ ) {
+                String[] files = Directory.GetFiles( attachment_pfad );
+                for( var i = 0; i < files.Length; i++ ) {
                     // create new tree node
-                    var folder = folders[i];
+                    var file = files[i];
                     TreeViewItem item = new TreeViewItem();
-                    item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
-                    item.Tag = folder;                                                                      //pfad
+                    item.Header = file.Substring( file.LastIndexOf( "\\" ) + 1 );
+                    item.Tag = file;                                                                      //pfad
                     item.FontWeight = FontWeights.Normal;
                     item.Expanded += new RoutedEventHandler( folder_Expanded );
 
@@ -436,13 +436,13 @@ namespace VeldeFen
                 }
 
                 // Dateien im TreeView einfügen
-                folders = Directory.GetFiles( MSMConfig.GetValue( "app_params", "attachment_path" ) );
-                for( var i = 0; i < folders.Length; i++ ) {
+                String[] files = Directory.GetFiles( MSMConfig.GetValue( "app_params", "attachment_path" ) );
+                for( var i = 0; i < files.Length; i++ ) {
                     // create new tree node
-                    var folder = folders[i];
+                    var file = files[i];
                     TreeViewItem item = new TreeViewItem();
-                    item.Header = folder.Substring( folder.LastIndexOf( "\\" ) + 1 );
-                    item.Tag = folder;                                                                      //pfad
+                    item.Header = file.Substring( file.LastIndexOf( "\\" ) + 1 );
+                    item.Tag = file;                                                                      //pfad
                     item.FontWeight = FontWeights.Normal;
                     item.Expanded += new RoutedEventHandler( folder_Expanded );
 
